@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Text;
 using System.IO;
-using TresGrep.src.finder;
 
 namespace TresGrep.src.common {
     internal static class XFormat {

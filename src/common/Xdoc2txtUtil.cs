@@ -66,7 +66,7 @@ namespace TresGrep.src.common
 				}
 				// Only a file named exactly xdoc2txt.exe (ignoring case) is accepted. Otherwise
 				// Path stays null, and FileReader treats the converter as absent.
-				if (path != null && File.Exists(path) && path.Substring(path.LastIndexOf('\\') + 1).ToLower() == "xdoc2txt.exe")
+				if (path != null && File.Exists(path) && path.Substring(path.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1).ToLower() == "xdoc2txt.exe")
 				{
 					try
 					{
@@ -300,7 +300,7 @@ namespace TresGrep.src.common
 			/// The setting is in MB, converted as 1000*1000 bytes; for example, 50 gives
 			/// 50,000,000.
 			/// </summary>
-			internal FileReader(Xdoc2txtUtil.Binary Binary, bool Xdoc2txt) : base(Settings.Default.Grep_MaxFilesizeMB * 1000 * 1000)
+			internal FileReader(Xdoc2txtUtil.Binary Binary, bool Xdoc2txt) : base((int)Math.Min((long)Settings.Default.Grep_MaxFilesizeMB * 1000 * 1000, int.MaxValue))
 			{
 				this.Binary = Binary;
 				if (Xdoc2txt)

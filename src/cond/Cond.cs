@@ -180,7 +180,7 @@ namespace TresGrep.src.cond
             try
             {
                 FileInfo fi = new FileInfo(filename);
-                using (FileReader fr = new FileReader(fi))
+                using (Hnx8.ReadJEnc.FileReader fr = new Hnx8.ReadJEnc.FileReader(fi))
                 {
                     fr.Read(fi);
                     return Cond.Parse(fr.Text);

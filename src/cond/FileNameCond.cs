@@ -95,7 +95,7 @@ namespace TresGrep.src.cond
             return new Func<FileSystemInfo, bool>(fsi =>
             {
                 bool result = false;
-                string name = DirectoryTree ? fsi.FullName : fsi.Name;
+                string name = DirectoryTree ? fsi.FullName.Replace(Path.DirectorySeparatorChar, '\\') : fsi.Name;
                 if (FileNameIgnoreZenhan) name = ZenkakuUtil.ToHankaku(name, false);
                 foreach (Match m in file.Matches(name))
                 {

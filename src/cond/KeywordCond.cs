@@ -252,7 +252,7 @@ namespace TresGrep.src.cond
 						if (WildcardAnd) { extractAmpersand(sb, andPos); }
 						sb.Append(isWord ? @"\b|\b" : "|");
 					}
-				} else if (c == '|' && WildcardAnd && WildcardOr && EnableKeywordRegex) {
+				} else if (c == '|' && WildcardAnd && !WildcardOr && EnableKeywordRegex) {
 					extractAmpersand(sb, andPos);
 					sb.Append('|');
 				} else if (c == '&' && WildcardAnd) {

@@ -113,7 +113,7 @@ namespace TresGrep.src.cond
 						if (sb.Length > 0) { sb.Append(";"); }
 						sb.Append(this.Keys[i]);
 					}
-				} else if (finfo.FullName.EndsWith("\\")) {
+				} else if (finfo.FullName.EndsWith(Path.DirectorySeparatorChar.ToString())) {
 					if (sb.Length > 0) { sb.Append(";"); }
 					sb.Append(finfo.FullName);
 				} else {
@@ -121,10 +121,10 @@ namespace TresGrep.src.cond
 					if (reference != parentPath) {
 						reference = parentPath;
 						if (sb.Length > 0) { sb.Append(";"); }
-						sb.Append(parentPath.TrimEnd(new char[] { '\\' }) + "\\");
+						sb.Append(parentPath.TrimEnd(new char[] { Path.DirectorySeparatorChar }) + Path.DirectorySeparatorChar);
 					} else { sb.Append("|"); }
 					sb.Append(finfo.Name);
-					if (finfo is DirectoryInfo) { sb.Append("\\"); }
+					if (finfo is DirectoryInfo) { sb.Append(Path.DirectorySeparatorChar); }
 				}
 			}
 			return sb.ToString();
@@ -149,7 +149,7 @@ namespace TresGrep.src.cond
 				string rootPath = null;
 				int pathPos = 0;
 				// "C:" starts a drive root; otherwise "\\server\share" takes the first two parts
-				// as the root.
+				// as the root, and where '/' is the separator a single leading "/" is the root.
 				if (splitedPath.Length >= 1 && splitedPath[0].EndsWith(":")) {
 					rootPath = PathUtil.CorrectDirectoryName(splitedPath[0].ToUpper());
 					pathPos = 1;
@@ -158,6 +158,9 @@ namespace TresGrep.src.cond
 						rootPath = PathUtil.CorrectDirectoryName(@"\\" + splitedPath[0].ToLower() + @"\" + splitedPath[1].ToLower());
 						pathPos = 2;
 					}
+				}
+				if (rootPath == null && Path.DirectorySeparatorChar == '/' && path.StartsWith("/") && !path.StartsWith("//")) {
+					rootPath = "/";
 				}
 
 				DirectoryInfo dinf = null;
@@ -238,7 +241,7 @@ namespace TresGrep.src.cond
 					} catch (UnauthorizedAccessException) {
 						// An access-denied folder is still returned as a DirectoryInfo for that
 						// name so that the path is not dropped.
-						Children_FSInfo = new FileSystemInfo[] { new DirectoryInfo(parent.FullName + @"\" + name) };
+						Children_FSInfo = new FileSystemInfo[] { new DirectoryInfo(parent.FullName + Path.DirectorySeparatorChar + name) };
 					} catch (Exception) { }
 				}
 

@@ -91,6 +91,16 @@ namespace TresGrep.src.config
 		CheckBox ResumeStartPosition;
 
 		/// <summary>
+		/// Tab indexes for Show, in the order the tabs are added to TabControl. Default opens the
+		/// first tab, as the designer leaves it.
+		/// </summary>
+		internal static class Tab
+		{
+			internal const Int32 表示 = 0;
+			internal const Int32 Default = 表示;
+		}
+
+		/// <summary>
 		/// ダイアログを表示する
 		/// </summary>
 		public static DialogResult Show(Int32 tab)

@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
+using TresGrep.src.common;
 
 namespace TresGrep.src.ctl {
 	public class ContextMenuStripEx : ContextMenuStrip {
@@ -84,7 +85,7 @@ namespace TresGrep.src.ctl {
 		protected override void OnOpened(EventArgs e) {
 			base.OnOpened(e);
 			// The menu opened under the cursor, so mouse-enter is raised here.
-			if (this.RectangleToClient(this.Bounds).Contains(Cursor.Position)) {
+			if (this.Bounds.Contains(Cursor.Position)) {
 				this.OnMouseEnter(e);
 			}
 		}

@@ -73,7 +73,7 @@ namespace TresGrep.src.ctl {
             if (!popupMenu) {
                 // An open drop-down would hide the tooltip, so no hint is shown unless Ctrl is
                 // held.
-                if (tsi is ToolStripDropDownItem && (tsi as ToolStripDropDownItem).HasDropDown && (tsi as ToolStripDropDownItem).DropDown.Visible)
+                if (tsi is ToolStripDropDownItem && (tsi as ToolStripDropDownItem).HasDropDownItems && (tsi as ToolStripDropDownItem).DropDown.Visible)
                     return;
             }
 
@@ -261,7 +261,11 @@ namespace TresGrep.src.ctl {
                 e.ToolTipSize = this.ToolTipSize;
                 // The tooltip handle is not public, so it is read by reflection. The class style
                 // is then changed to remove CS_DROPSHADOW (0x20000) at index GCL_STYLE (-26).
-                var hwnd = (IntPtr)typeof(ToolTip).GetProperty("Handle", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(sender);
+                // Where the framework has no such property (Mono), the shadow is left as it is.
+                var handle = typeof(ToolTip).GetProperty("Handle", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                if (handle == null)
+                    return;
+                var hwnd = (IntPtr)handle.GetValue(sender);
                 int style = GetClassLong(hwnd, -26);
                 if ((style & 0x20000) == 0x20000) {
                     style = style & ~0x20000;

@@ -114,7 +114,7 @@ namespace TresGrep.src.main
                                 // Shortcuts are looked up by the entry's component, or by the
                                 // entry itself when it has no component, so entries with no
                                 // control still show their keys.
-                                foreach (var item in MainForm.ShortcutKeys.Get(info.Component ?? info).Get())
+                                foreach (var item in MainForm.ShortcutKeys.Get((object)info.Component ?? info).Get())
                                 {
                                     // Keys.Modifiers is a mask, not a key of its own, so it is
                                     // never printed as a shortcut.

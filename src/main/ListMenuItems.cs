@@ -133,6 +133,37 @@ namespace TresGrep.src.main
                 }
 
                 /// <summary>
+                /// True while this menu is open, from the 一覧 button or as a list's context menu;
+                /// both use the same drop-down.
+                /// </summary>
+                internal bool Visible
+                {
+                    get { return MainForm.ListMenu.DropDown.Visible; }
+                }
+
+                /// <summary>
+                /// The window has only the file and match tabs and no Eval list, so this is always
+                /// false.
+                /// </summary>
+                internal bool IsCurrentTabEval()
+                {
+                    return false;
+                }
+
+                /// <summary>
+                /// The conversion submenu shows no current-conversion labels, so both are null and
+                /// the コード変換 shortcut follows the item's enabled state alone.
+                /// </summary>
+                internal string ConversionLabel1
+                {
+                    get { return null; }
+                }
+                internal string ConversionLabel2
+                {
+                    get { return null; }
+                }
+
+                /// <summary>
                 /// The form reference must be stored before Init runs, because the handlers set up
                 /// there read it.
                 /// </summary>

@@ -432,7 +432,7 @@ namespace TresGrep.src.main
                     // two identical if either changes.
                     ShortCut.Add(ListMenuItems.コピー形式変更,                       () => (isListFocused() || (ME.UcPreview.WebBrowserEx.Focused && ME.UcPreview.WebBrowserEx.SelectionLength == 0)), Keys.Shift|Keys.Control|Keys.C, 
                                                                                                                    Keys.Control|Keys.Shift|Keys.Insert);
-                    // Ctrl+N also appears on the preview grep item (guarded by current_eval) and
+                    // Ctrl+N also appears on the preview grep item (guarded by preview focus) and
                     // on the new-window item.
                     ShortCut.Add(ListMenuItems.選択ファイルをさらにGrep,              isListFocused,               Keys.Control|Keys.N);
                     ShortCut.Add(ListMenuItems.すべて選択,                                                          Keys.Modifiers, Keys.Control|Keys.A);
@@ -461,7 +461,7 @@ namespace TresGrep.src.main
                     ShortCut.Add(UcPreview.PreviewAll,                                                              Keys.Alt|Keys.OemBackslash);
                     // 表示内容
                     ShortCut.Add(PreviewMenuItems.コピー,                            current_eval,                Keys.Modifiers, Keys.Control|Keys.C);
-                    ShortCut.Add(PreviewMenuItems.@選択テキストでさらにGrep,        current_eval,                Keys.Control|Keys.N);
+                    ShortCut.Add(PreviewMenuItems.@選択テキストでさらにGrep,        () => ME.UcPreview.WebBrowserEx.Focused, Keys.Control|Keys.N);
                     ShortCut.Add(PreviewMenuItems.すべて選択,                                                       Keys.Modifiers, Keys.Control|Keys.A);
                     ShortCut.Add(PreviewMenuItems.表示内容を検索,                                                   Keys.Modifiers, Keys.Control|Keys.F);
                     ShortCut.Add(PreviewMenuItems.外部ビューアで開く,                                                Keys.Alt|Keys.V);

@@ -6,10 +6,7 @@ using TresGrep.src.common;
 using TresGrep.src.cond;
 using TresGrep.src.ctl;
 using TresGrep.src.grep;
-using TresGrep.src.ipc;
-using TresGrep.src.project;
 using TresGrep.src.result;
-using HeaderList = System.Collections.Generic.List<TresGrep.src.list.HeaderColumn>;
 using P = TresGrep.Properties;
 
 namespace TresGrep.src.main {

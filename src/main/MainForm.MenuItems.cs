@@ -322,7 +322,7 @@ namespace TresGrep.src.main
                             }
                         }
                         dropDown.Items.Add(new ToolStripSeparator());
-                        bool hint = ToolHint.ShowItemToolTips(Settings.Default.ToolHintDisplayStyle);
+                        bool hint = ctl.ToolHint.ShowItemToolTips((ToolHintDisplayStyle)Settings.Default.ToolHintDisplayStyle);
                         dropDown.Items.Add(new ToolStripMenuItemEx("一覧表示列について(&Z)", Resources.Help, delegate (object s2, EventArgs e2)
                         {
                             MainForm.UcPreview.Show("ファイル・マッチ箇所一覧表示列について", Resources.TresGrep_一覧表示列);
@@ -336,7 +336,7 @@ namespace TresGrep.src.main
 
                     表示設定.Click += delegate
                     {
-                        ConfigForm.Show();
+                        ConfigForm.Show(ConfigForm.Tab.表示);
                     };
                 }
 
@@ -405,7 +405,7 @@ namespace TresGrep.src.main
                     {
                         // On the match tab several selected matches can share a file, so files are
                         // de-duplicated here and each one is acted on only once.
-                        return GrepMatch.Distinct<GrepFile>(MainForm.GrepMatch.SelectedItems);
+                        return TresGrep.src.result.GrepMatch.Distinct<GrepFile>(MainForm.GrepMatch.SelectedItems);
                     }
                 }
                 /// <summary>
@@ -550,7 +550,7 @@ namespace TresGrep.src.main
                     {
                         // Matches are de-duplicated before opening, so repeated entries in the
                         // selection do not open the same target twice.
-                        var matches = GrepMatch.Distinct<GrepMatch>(MainForm.GrepMatch.SelectedItems);
+                        var matches = TresGrep.src.result.GrepMatch.Distinct<GrepMatch>(MainForm.GrepMatch.SelectedItems);
                         if (viewer != null)
                         {
                             viewer.Open(matches.ToArray());
@@ -725,7 +725,7 @@ namespace TresGrep.src.main
 
                     表示設定.Click += delegate
                     {
-                        ConfigForm.Show();
+                        ConfigForm.Show(ConfigForm.Tab.表示);
                     };
                 }
 

@@ -62,6 +62,13 @@ namespace TresGrep.src.main {
         private ComboBoxEx FilesFilter;
 
         /// <summary>
+        /// The open windows this form owns: the replace window, or a dialog while it is shown.
+        /// </summary>
+        internal System.Collections.Generic.IReadOnlyCollection<Form> ChildManager {
+            get { return this.OwnedForms; }
+        }
+
+        /// <summary>
         /// MainFormの初期化。
         /// </summary>
         /// <param name="cond">Grep条件</param>
@@ -493,7 +500,7 @@ namespace TresGrep.src.main {
             //
             // ショートカット／ツールヒント
             Program.Log("MainForm.OnShownツールヒント／ショートカット設定 Start");
-            ToolHint.Manager.ToolHintDisplayStyle = (ToolHintDisplayStyle)Settings.Default.ToolHintDisplayStyle;
+            ctl.ToolHint.Manager.ToolHintDisplayStyle = (ToolHintDisplayStyle)Settings.Default.ToolHintDisplayStyle;
             Def.Set(this);
             Program.Log("MainForm.OnShownツールヒント／ショートカット設定 End");
             // クイックGrep

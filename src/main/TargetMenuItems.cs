@@ -79,6 +79,22 @@ namespace TresGrep.src.main
 				private MainForm MainForm;
 				private UcCond UcCond;
 
+				/// <summary>
+				/// The menu button these items drop down from.
+				/// </summary>
+				internal ToolStripDropDownItem TargetMenu
+				{
+					get { return UcCond.TargetMenu; }
+				}
+
+				/// <summary>
+				/// No other menu in this window holds these items, so this is null.
+				/// </summary>
+				internal ToolStripItem LeftMenu
+				{
+					get { return null; }
+				}
+
 				internal TargetMenuItems(MainForm MainForm)
 				{
 					this.MainForm = MainForm;
@@ -209,7 +225,7 @@ namespace TresGrep.src.main
 							Tag = null,
 							CheckState = (nowPath == null ? CheckState.Checked : CheckState.Unchecked),
 							Enabled = (nowPath != null),
-							ToolTipText = ToolHint.ShowItemToolTips(Settings.Default.ToolHintDisplayStyle) && nowPath != null ? "プロジェクトモードを解除します。" : null
+							ToolTipText = ctl.ToolHint.ShowItemToolTips((ToolHintDisplayStyle)Settings.Default.ToolHintDisplayStyle) && nowPath != null ? "プロジェクトモードを解除します。" : null
 						});
 						dd.Items.Add(new ToolStripSeparator() { Enabled = false });
 						foreach (var path in CondHistories.Projects())

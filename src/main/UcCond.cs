@@ -107,6 +107,52 @@ namespace TresGrep.src.main {
     /// </summary>
     private CharCode.Text CharCode; // 未読込ならnull
 
+    /// <summary>
+    /// Depth limit of the subfolder condition: N for 配下N階層, 0 for 対象外 and for すべて対象,
+    /// which has no limit.
+    /// </summary>
+    internal int SubFolderDepth {
+      get {
+        var depth = (int)this.SubFolderCond;
+        return depth < 10 ? depth : 0;
+      }
+    }
+
+    /// <summary>
+    /// Keyword input history of its own, apart from the combo's drop-down and the input-mode menu.
+    /// This panel has none, so IsEnabled is always false and the keyword shortcuts stay with the
+    /// input boxes.
+    /// </summary>
+    internal class InputHistory {
+      internal bool IsEnabled {
+        get { return false; }
+      }
+    }
+    internal readonly InputHistory KeywordHistory = new InputHistory();
+    internal readonly InputHistory KeywordAreaHistory = new InputHistory();
+
+    /// <summary>
+    /// True while the file-mask pattern box can be edited and has the focus.
+    /// </summary>
+    internal bool IsEditMaskPattern() {
+      return this.FileName.Enabled && this.FileName.ComboBox.ContainsFocus;
+    }
+
+    /// <summary>
+    /// True when the file mask is released: FileMask is unchecked or not available for the target.
+    /// </summary>
+    internal bool IsUnMask() {
+      return !(this.FileMask.Enabled && this.FileMask.Checked);
+    }
+
+    /// <summary>
+    /// True when the text that goes with the item is empty. For FileMask that is the pattern in
+    /// FileName.
+    /// </summary>
+    internal bool IsStringEmpty(ToolStripItem item) {
+      return String.IsNullOrEmpty(item == this.FileMask ? this.FileName.ComboBox.Text : item.Text);
+    }
+
     [Flags]
     internal enum ValidationTargetEnum {
       None = 0,
@@ -1268,7 +1314,7 @@ namespace TresGrep.src.main {
       bool realtimeEnabled = ValidationTarget.HasFlag(ValidationTargetEnum.TargetPath) || ValidationTarget.HasFlag(ValidationTargetEnum.Files) || ValidationTarget.HasFlag(ValidationTargetEnum.FileMask);
       if (this.MainForm != null) {
         // A null condition is passed when the input is invalid.
-        this.MainForm.TryRealtimeGrep(error == null ? c : null, realtimeEnabled: realtimeEnabled);
+        this.MainForm.TryRealtimeGrep(error == null ? c : null, files: realtimeEnabled);
       }
       // Reset last, so the next call starts with an empty target set and validation enabled.
       this.ValidationTarget = ValidationTargetEnum.None;

@@ -268,7 +268,7 @@ namespace TresGrep.src.repl
                     f.Refresh(text, matches, message, damaged, charCode);
                     return true;
                 }
-                catch (EncoderFallbackException efex)
+                catch (System.Text.EncoderFallbackException efex)
                 {
                     string ss = (efex.IsUnknownSurrogate()) ? ("『" + efex.CharUnknownHigh + efex.CharUnknownLow + "』") : ("「" + efex.CharUnknown.ToString() + "」");
                     DialogResult dr = MessageBox(

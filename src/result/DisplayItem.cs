@@ -95,7 +95,7 @@ namespace TresGrep.src.result {
             int width = Width;
             if (!String.IsNullOrEmpty(listViewName)) {
                 foreach (string v in LinebreakUtil.Split(Settings.Default.ColumnWidth, StringSplitOptions.RemoveEmptyEntries)) {
-                    if (v.StartsWith(listViewName + ":" + d.Name)) {
+                    if (v.StartsWith(listViewName + ":" + d.Name + "=")) {
                         int? w = (v.Substring(v.IndexOf("=") + 1)).TryParse();
                         width = (w.HasValue) ? w.Value : width;
                         break;

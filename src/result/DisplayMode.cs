@@ -316,8 +316,8 @@ namespace TresGrep.src.result {
             internal
             static DisplayItem<GrepFile> Directory = new DisplayItem<GrepFile>("フォルダ", 150, false, delegate (GrepFile f) {
                 var fullName = f.FileInfo.FullName;
-                // The trailing backslash is kept. A path with no backslash yields an empty string.
-                return fullName.Substring(0, fullName.LastIndexOf("\\") + 1);
+                // The trailing separator is kept. A path with no separator yields an empty string.
+                return fullName.Substring(0, fullName.LastIndexOfAny(PathUtil.DIRECTORY_SEPARATOR) + 1);
             });
             internal
             static DisplayItem<GrepFile> Place = new DisplayItem<GrepFile>("場所", 150, true, delegate (GrepFile f) {

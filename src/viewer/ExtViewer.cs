@@ -6,7 +6,7 @@ using System.Text;
 using System.Threading;
 using Hnx8.ReadJEnc;
 using TresGrep.src.common;
-using TresGrep.src.common.Xdoc2txtUtil;
+using static TresGrep.src.common.Xdoc2txtUtil;
 using TresGrep.src.result;
 using BOOL = System.Boolean;
 using DWORD = System.UInt32;

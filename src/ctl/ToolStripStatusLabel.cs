@@ -1,0 +1,7 @@
+namespace TresGrep.src.ctl {
+	/// <summary>
+	/// The status bar text of the forms.
+	/// </summary>
+	public class ToolStripStatusLabel : System.Windows.Forms.ToolStripStatusLabel {
+	}
+}
