@@ -80,6 +80,10 @@ namespace TresGrep
                     catch(ConfigurationException)
                     {
                     }
+                    catch(NotImplementedException)
+                    {
+                        // Mono has no previous-version lookup: like a broken old config, nothing is migrated.
+                    }
                 }
             }
             catch(ConfigurationException ex)
@@ -402,7 +406,7 @@ namespace TresGrep
                 {
                     // A switch value is taken either as "/name:value" or as the following
                     // non-switch argument. Only some switches use up that argument through skip.
-                    if (args[i].StartsWith("/"))
+                    if (IsSwitch(args[i]))
                     {
                         string name = args[i].ToLower(), value;
                         var j = name.IndexOf(':');
@@ -412,7 +416,7 @@ namespace TresGrep
                             name = name.Substring(0, j);
                             value = args[i].Substring(j + 1);
                         }
-                        else if (i + 1 < args.Length && !args[i + 1].StartsWith("/"))
+                        else if (i + 1 < args.Length && !IsSwitch(args[i + 1]))
                         {
                             value = args[i + 1];
                             skip = 1;
@@ -491,6 +495,15 @@ namespace TresGrep
                         Values.Add(args[i]);
                     }
                 }
+            }
+
+            /// <summary>
+            /// A switch is "/name" or "/name:value"; a path rooted at "/" (Linux) has another '/' in
+            /// its name part and is a value.
+            /// </summary>
+            private static bool IsSwitch(string arg)
+            {
+                return arg.StartsWith("/") && arg.Split(':')[0].IndexOf('/', 1) < 0;
             }
 
             internal CondHistories Parse()

@@ -23,7 +23,7 @@ namespace TresGrep.src.ctl {
             // similar suffix.
             if (c is ToolStripButton || c is ToolStripDropDownButton || c is ToolStripSplitButton) {
                 var tsi = c as ToolStripItem;
-                if (0 < tsi.Text.Length && !tsi.Text.Contains("(")) {
+                if (!string.IsNullOrEmpty(tsi.Text) && !tsi.Text.Contains("(")) {
                     Title = "【" + tsi.Text + "】" + name;
                 }
             }
@@ -140,6 +140,15 @@ namespace TresGrep.src.ctl {
                 if (string.IsNullOrEmpty(text)) {
                     text = title.ToString();
                     title.Length = 0;
+                }
+                // Mono shows a positioned tooltip only over a control inside a Form, so there a
+                // menu's hint is shown over the form that owns the menu.
+                if (!(control.TopLevelControl is Form) && Type.GetType("Mono.Runtime") != null) {
+                    while (control is ToolStripDropDown && (control as ToolStripDropDown).OwnerItem != null && (control as ToolStripDropDown).OwnerItem.Owner != null)
+                        control = (control as ToolStripDropDown).OwnerItem.Owner;
+                    control = control.FindForm() ?? Form.ActiveForm;
+                    if (control == null)
+                        return;
                 }
                 manager.ToolTip.ToolTipTitle = title.ToString();
                 manager.ToolTip.UseAnimation = !popupMenu;

@@ -21,16 +21,11 @@ namespace TresGrep.src.ctl {
 		/// <summary>
 		/// The texts of the checked or indeterminate entries of the drop-down, joined by ", ", with
 		/// the access-key marks ("&amp;Z) " before, "(&amp;B)" after) taken off. The drop-down is
-		/// shared and rebuilt by DropDownOpening, so it is rebuilt here first; while it is open for
-		/// another item, nothing is read.
+		/// shared and rebuilt by DropDownOpening, so it is rebuilt here first unless it is open.
 		/// </summary>
 		public string SelectedText {
 			get {
-				if (DropDown.Visible) {
-					if (DropDown.OwnerItem != this) {
-						return string.Empty;
-					}
-				} else {
+				if (!DropDown.Visible) {
 					OnDropDownShow(EventArgs.Empty);
 				}
 				var texts = new List<string>();

@@ -70,7 +70,9 @@ namespace TresGrep.src.main {
 				}
 				// The error handler is detached from the old document before Init returns a new
 				// one, so it is never attached twice.
-				PreviewHtmlUtil.Init(WebBrowserEx, CallBack).Window.Error += Error;
+				if (WebBrowserEx.Document != null) {
+					PreviewHtmlUtil.Init(WebBrowserEx, CallBack).Window.Error += Error;
+				}
 				WebBrowserEx.EnableFind = true;
 				if (Current is string) {
 					Show(Title.Text, Current as string);
@@ -352,7 +354,7 @@ namespace TresGrep.src.main {
 			Open.Enabled = !String.IsNullOrEmpty(text);
 			UpdateViewer();
 			Title.Text = title;
-			WebBrowserEx.Document.InvokeScript("eval", new string[] { "document.title='" + JsString(title) + "';" });
+			WebBrowserEx.Document?.InvokeScript("eval", new string[] { "document.title='" + JsString(title) + "';" });
 		}
 
 		// JavaScriptの文字列リテラル内に埋め込めるようにエスケープする
@@ -527,7 +529,7 @@ namespace TresGrep.src.main {
 			// Files in the program's own folder are titled by name only; others use the full path.
 			var title = String.Equals(PathUtil.GetDirectoryName(file.FileInfo.FullName), Program.GetDirectoryName(), StringComparison.OrdinalIgnoreCase) ? file.FileInfo.Name : file.FileInfo.FullName;
 			Title.Text = title;
-			WebBrowserEx.Document.InvokeScript("eval", new string[] { "document.title='" + JsString(title) + "';" });
+			WebBrowserEx.Document?.InvokeScript("eval", new string[] { "document.title='" + JsString(title) + "';" });
 			// CheckOnClick doubles as state: true after a full-text preview or when no external
 			// viewer applies, false when only a line excerpt of an openable file is shown, so the
 			// next PreviewAll click forces a full preview.

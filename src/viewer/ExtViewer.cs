@@ -258,8 +258,9 @@ namespace TresGrep.src.viewer
 				// returns the same value, so ProgramW6432 supplies the 64-bit folder; the pair is
 				// then used to retry a shortcut target in the other Program Files folder.
 				if (pf == pfx86) { pfx86 = Environment.GetEnvironmentVariable("ProgramW6432"); } // 32bit以外で調整
-				var dirinfo = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.SendTo));
-				foreach (var fileinfo in dirinfo.EnumerateFiles())
+				// Mono has no Send To folder (""): then there is nothing to import.
+				var sendTo = Environment.GetFolderPath(Environment.SpecialFolder.SendTo);
+				foreach (var fileinfo in Directory.Exists(sendTo) ? new DirectoryInfo(sendTo).EnumerateFiles() : new FileInfo[0])
 				{
 					string exepath = fileinfo.FullName;
 					string args = "";

@@ -45,6 +45,9 @@ namespace TresGrep.src.viewer {
         /// changes between calls.
         /// </summary>
         internal static HtmlDocument Init(WebBrowser w, Action<int> callback) {
+            if (w.Document == null) {
+                return null;
+            }
             PreviewHtmlUtil h = w.ObjectForScripting as PreviewHtmlUtil;
             if (h == null) {
                 h = new PreviewHtmlUtil();
@@ -495,6 +498,9 @@ namespace TresGrep.src.viewer {
         }
 
         internal static void Show(WebBrowser w, string body, int? idx, bool focus) {
+            if (w.Document == null) {
+                return;
+            }
             if (body != null) {
                 w.Document.Body.InnerHtml = body;
             }
