@@ -148,7 +148,7 @@ namespace TresGrep.src.main
 					{
 						// Clipboard.SetText can throw when another process has the clipboard open;
 						// the error is shown instead of being thrown.
-						Clipboard.SetText(text, TextDataFormat.UnicodeText);
+						Clipboard.SetText(ExportMode.Substitute(text), TextDataFormat.UnicodeText);
 					}
 					catch (Exception x)
 					{

@@ -425,7 +425,7 @@ namespace TresGrep.src.main
 
 			// Clicking the current ascending column switches it to descending; any other click
 			// gives ascending, and clicking a descending column wraps back to ascending.
-			SortOrder = clicked == Sorting && SortOrder != SortOrder.Descending ? SortOrder.Ascending : SortOrder.Descending;
+			SortOrder = clicked == Sorting && SortOrder == SortOrder.Ascending ? SortOrder.Descending : SortOrder.Ascending;
 			Sorting = clicked;
 			Sort(null);
 
@@ -485,7 +485,7 @@ namespace TresGrep.src.main
 				// The "back to default" entry has no Tag, so clicked is null and the sort is
 				// cleared.
 				var clicked = (menu == null ? null : menu.Tag) as DisplayItem<T>;
-				SortOrder = clicked == Sorting && SortOrder != SortOrder.Descending ? SortOrder.Ascending : SortOrder.Descending;
+				SortOrder = clicked == Sorting && SortOrder == SortOrder.Ascending ? SortOrder.Descending : SortOrder.Ascending;
 				Sorting = clicked;
 				Sort(null);
 			}

@@ -327,7 +327,7 @@ namespace TresGrep.src.main
                 // follow the current focus and mode. isEditMask is true only when the mask pattern
                 // can be edited and unmask mode is off.
                 var isEditMask = new Func<bool>(() => UcCond.IsEditMaskPattern() && !UcCond.IsUnMask());        // 編集可能、かつ非解除モード
-                var isListFocused = new Func<bool>(() => ME.TabMatch.Focused || ME.TabFile.Focused);            // 一覧にフォーカスあり
+                var isListFocused = new Func<bool>(() => ME.Matches.Focused || ME.Files.Focused);               // 一覧にフォーカスあり
                 // List focus always counts. The preview browser counts only while it has no text
                 // selected.
                 var isListOrPreviewFocused = new Func<bool>(() => (isListFocused() || (ME.UcPreview.WebBrowserEx.Focused && ME.UcPreview.WebBrowserEx.SelectionLength == 0)));
@@ -362,7 +362,7 @@ namespace TresGrep.src.main
                     // one limited to isEditMask.
                     ShortCut.Add(UcCond.FileNameRegex,                  isEditMask,                               Keys.Control|Keys.R, Keys.Alt|Keys.R, Keys.Alt|Keys.Shift|Keys.R, Keys.Control|Keys.Shift|Keys.R);
                     // 各ファイルの表示
-                    ShortCut.Add(UcCond.FileNameUnmatch,                isListOrPreviewFocused,                   Keys.Alt|Keys.OemMinus, Keys.Control|Keys.OemMinus);
+                    ShortCut.Add(UcCond.FileNameUnmatch,                () => !isListOrPreviewFocused(),          Keys.Alt|Keys.OemMinus, Keys.Control|Keys.OemMinus);
                     // These keys overlap with WildcardAsterlisk (Ctrl+; and Alt+;) and WordSearch
                     // (Ctrl+` and Alt+W).
                     ShortCut.Add(UcCond.FileNamePartialMatch,           isEditMask,                               Keys.Control|Keys.OemSemicolon, Keys.Alt|Keys.OemSemicolon, Keys.Control|Keys.Oemtilde, Keys.Alt|Keys.W);
@@ -400,9 +400,9 @@ namespace TresGrep.src.main
                     ShortCut.Add(UcCond.IgnoreZenhan,                                                             Keys.Control|Keys.B, Keys.Alt|Keys.Z);
                     ShortCut.Add(UcCond.IgnoreWhitespace,                                                         Keys.Control|Keys.U, Keys.Alt|Keys.U);
                     ShortCut.Add(UcCond.KeywordRegex,                                                             Keys.Control|Keys.R, Keys.Alt|Keys.R, Keys.Alt|Keys.Shift|Keys.R, Keys.Control|Keys.Shift|Keys.R);
-                    // Ctrl+= and Alt+= are limited to list or preview focus. Ctrl+= is also the
-                    // preview zoom-in key.
-                    ShortCut.Add(UcCond.RegexPlus,                      isListOrPreviewFocused,                   Keys.Control|Keys.Oemplus, Keys.Alt|Keys.Oemplus);
+                    // Ctrl+= and Alt+= are left alone while the list or preview has focus. Ctrl+= is
+                    // also the preview zoom-in key.
+                    ShortCut.Add(UcCond.RegexPlus,                      () => !isListOrPreviewFocused(),          Keys.Control|Keys.Oemplus, Keys.Alt|Keys.Oemplus);
                     // Same keys as DirectoryTree, which is guarded by isEditMask.
                     ShortCut.Add(UcCond.WildcardQuestion,                                                         Keys.Control|Keys.OemQuestion, Keys.Alt|Keys.OemQuestion);
                     ShortCut.Add(UcCond.WildcardAsterlisk,                                                        Keys.Control|Keys.OemSemicolon, Keys.Alt|Keys.OemSemicolon);

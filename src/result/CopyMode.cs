@@ -55,14 +55,14 @@ namespace TresGrep.src.result {
             Execute(r, r.Cond.GrepMode.DisplayMode, files);
         }
         public void Execute(GrepResult r, DisplayMode mode, List<GrepFile> files) {
-            DataObject o = SetDataObject(ExportMode(r, mode).Execute(files), FileDrop ? files : null);
+            DataObject o = SetDataObject(result.ExportMode.Substitute(ExportMode(r, mode).Execute(files)), FileDrop ? files : null);
             SetDataObject(o);
         }
         public void Execute(GrepResult r, List<GrepMatch> matches) {
             Execute(r, r.Cond.GrepMode.DisplayMode, matches);
         }
         public void Execute(GrepResult r, DisplayMode mode, List<GrepMatch> matches) {
-            DataObject o = SetDataObject(ExportMode(r, mode).Execute(matches), FileDrop ? GrepMatch.Distinct(matches) : null);
+            DataObject o = SetDataObject(result.ExportMode.Substitute(ExportMode(r, mode).Execute(matches)), FileDrop ? GrepMatch.Distinct(matches) : null);
             SetDataObject(o);
         }
         /// <summary>

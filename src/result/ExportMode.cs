@@ -26,17 +26,17 @@ namespace TresGrep.src.result {
 				}
 				Append(sb, r.Matches);
 			}
-			return Substitute(sb.ToString());
+			return sb.ToString();
 		}
 		internal string Execute(List<GrepFile> files) {
 			var sb = new StringBuilder();
 			Append(sb, files);
-			return Substitute(sb.ToString());
+			return sb.ToString();
 		}
 		internal string Execute(List<GrepMatch> matches) {
 			var sb = new StringBuilder();
 			Append(sb, matches);
-			return Substitute(sb.ToString());
+			return sb.ToString();
 		}
 
 		protected abstract void Append(StringBuilder sb, IList<GrepFile> files);
@@ -47,9 +47,10 @@ namespace TresGrep.src.result {
 		private static readonly Regex HtmlTag = new Regex(@"<(?=!|(?:html|head|script|body|table)\b)", RegexOptions.IgnoreCase);
 
 		/// <summary>
-		/// With the Substitute setting on, the '<' of those tags becomes '≪'.
+		/// With the Substitute setting on, the '<' of those tags becomes '≪'; applied to the text
+		/// copied to the clipboard, not to saved files or the console output.
 		/// </summary>
-		private static string Substitute(string text) {
+		internal static string Substitute(string text) {
 			return Settings.Default.Substitute ? HtmlTag.Replace(text, "≪") : text;
 		}
 
