@@ -83,7 +83,6 @@ namespace TresGrep.src.result {
 		/// file becomes Damaged when they no longer fit.
 		/// </summary>
 		internal string Refresh(bool read) {
-			FileInfo.Refresh();
 			Stat();
 			if (!read || !Exists) {
 				return null;
@@ -118,7 +117,7 @@ namespace TresGrep.src.result {
 					stream.Write(bytes, 0, bytes.Length);
 				}
 			}
-			if (Default == null) {
+			if (Default == null && text != null) {
 				// The copy keeps the current FileInfo object, so it still shows the old size and
 				// times; this row gets a new one.
 				Default = (GrepFile)MemberwiseClone();
@@ -146,9 +145,9 @@ namespace TresGrep.src.result {
 					Lines = g.Scan(text);
 				}
 			}
-			FileInfo.Refresh();
-			SetStamp();
 			Stat();
+			SetStamp();
+			Detect = false;
 		}
 
 		private void SetStamp() {
@@ -156,8 +155,14 @@ namespace TresGrep.src.result {
 			length = FileInfo is FileInfo && FileInfo.Exists ? (FileInfo as FileInfo).Length : 0;
 		}
 
+		/// <summary>
+		/// A file that is gone keeps its last known size and times, which the list still shows.
+		/// </summary>
 		private void Stat() {
-			Exists = FileInfo.Exists;
+			Exists = FileInfo is FileInfo ? File.Exists(FileInfo.FullName) : Directory.Exists(FileInfo.FullName);
+			if (Exists) {
+				FileInfo.Refresh();
+			}
 			readOnly = Exists && (FileInfo.Attributes & FileAttributes.ReadOnly) == FileAttributes.ReadOnly;
 			Detect = Exists && (FileInfo.LastWriteTimeUtc != lastWriteTime || FileInfo is FileInfo && (FileInfo as FileInfo).Length != length);
 		}
