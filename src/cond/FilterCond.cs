@@ -261,9 +261,10 @@ namespace TresGrep.src.cond
                     string path = Settings.Default.GitExe_Path;
                     if (string.IsNullOrEmpty(path))
                     {
-                        // With no saved path, "where git" is run and its first output line becomes
-                        // the suggested path when it exits with 0.
-                        ProcessStartInfo psig = new ProcessStartInfo("where", "git");
+                        // With no saved path, "where git" ("which git" where '/' is the separator)
+                        // is run and its first output line becomes the suggested path when it
+                        // exits with 0.
+                        ProcessStartInfo psig = new ProcessStartInfo(Path.DirectorySeparatorChar == '/' ? "which" : "where", "git");
                         psig.CreateNoWindow = true;
                         psig.UseShellExecute = false;
                         psig.RedirectStandardOutput = true;
@@ -383,6 +384,9 @@ namespace TresGrep.src.cond
                     {
                         proc.Kill();
                     }
+                    // The timed wait returns before the last output lines reach the handler above;
+                    // this wait lets them arrive.
+                    proc.WaitForExit();
                     proc.CancelOutputRead();
 
                     var exit_code = proc.ExitCode;

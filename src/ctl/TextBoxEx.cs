@@ -217,7 +217,7 @@ namespace TresGrep.src.ctl {
         /// </summary>
         protected override void OnTextChanged(EventArgs e) {
             var t0 = Text;
-            var t1 = Multiline && AcceptsReturn ? LinebreakUtil.Replace(t0) : LinebreakUtil.Replace(t0,string.Empty);
+            var t1 = Multiline && AcceptsReturn ? LinebreakUtil.Replace(t0, Environment.NewLine) : LinebreakUtil.Replace(t0,string.Empty);
             if (t0 != t1) {
                 Text = t1;
             } else {

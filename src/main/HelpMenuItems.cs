@@ -189,7 +189,7 @@ namespace TresGrep.src.main
                             desc.Append(createScreenDescription("６．xdoc2txt詳細設定ウィンドウ",
                                 "Excel/Word/PDFファイル等を検索する際のxdoc2txt起動パラメータ等を設定する画面です。" + Environment.NewLine +
                                 "xdoc2txtの設定が済んでいない場合に【xdoc】ボタンをクリックすると開きます。" + Environment.NewLine +
-                                "設定済の場合は【xdoc】ボタンの右クリック（またはダブルクリック・Shift＋クリック）で開きます。",
+                                "設定済の場合は【xdoc】ボタンの右クリック（またはダブルクリック・Ctrl＋クリック）で開きます。",
                                 hintManager));
                         }
 

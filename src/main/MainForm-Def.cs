@@ -125,7 +125,7 @@ namespace TresGrep.src.main
                     });
                     tooltips.Add(new ToolHint(UcCond.FileNameIgnoreZenhan, "ファイル名の全角/半角を区別しない", "チェックすると、半角ファイル名／全角ファイル名を区別せず探索します。"));
                     tooltips.Add(new ToolHint(UcCond.FileNameRegex, "ファイル名正規表現探索", "チェックすると、探索ファイル名を正規表現パターンで指定できます。" + NewLine
-                                                        + "（右クリック・ダブルクリックまたはShift同時押しで、正規表現をエスケープ/解除します）"));
+                                                        + "（右クリック・ダブルクリックまたはCtrl同時押しで、正規表現をエスケープ/解除します）"));
                     tooltips.Add(new ToolHint(UcCond.ReadJEnc, "判別対象言語", "非Unicodeテキストファイルの文字エンコード判別対象とする言語を選択します。")
                     {
                         Remarks = "非Unicodeテキストファイルは、以下の文字エンコードで読み込みを試みます。" + NewLine
@@ -152,7 +152,7 @@ namespace TresGrep.src.main
                                                   + "※xdoc2txt.exeが必要です。")
                     {
                         Remarks = "xdoc2txtを呼び出して文書ファイルからテキストを抽出し、検索を行うようになります。" + NewLine
-                                + "右クリック・ダブルクリックまたはShift＋クリックで、xdoc2txt詳細設定画面を表示します。"
+                                + "右クリック・ダブルクリックまたはCtrl＋クリックで、xdoc2txt詳細設定画面を表示します。"
                     });
                     tooltips.Add(null);
                     tooltips.Add(new ToolHint(UcCond.GrepMode, "検索モード", "テキスト検索の方法をプルダウンリストで指定します。")
@@ -203,7 +203,7 @@ namespace TresGrep.src.main
                                 + "正規表現との併用はできません。"
                     });
                     tooltips.Add(new ToolHint(UcCond.KeywordRegex, "正規表現で検索", "チェックすると、検索文字列を正規表現パターンで指定できます。" + NewLine
-                                                    + "（右クリック・ダブルクリックまたはShift同時押しで、正規表現をエスケープ/解除します）"));
+                                                    + "（右クリック・ダブルクリックまたはCtrl同時押しで、正規表現をエスケープ/解除します）"));
                     tooltips.Add(new ToolHint(UcCond.RegexPlus, "正規表現＋ワイルドカード併用", "チェックすると、正規表現パターン/ワイルドカードを併用できます。"));
                     tooltips.Add(new ToolHint(UcCond.WildcardQuestion, "ワイルドカード「?」使用", "チェックすると、『?』で任意の一文字を条件指定できます。"));
                     tooltips.Add(new ToolHint(UcCond.WildcardAsterlisk, "ワイルドカード「*」使用", "チェックすると、『*』で任意の文字列(0文字以上)を条件指定できます。")

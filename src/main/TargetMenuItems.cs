@@ -159,8 +159,9 @@ namespace TresGrep.src.main
 							string path = "";
 							// A file drop list from Explorer takes priority over plain text; text
 							// is trimmed of path separators so a trailing ";" does not add an
-							// empty entry.
-							if (Clipboard.ContainsFileDropList())
+							// empty entry. (Mono reports a file drop list for any text but gives
+							// null for it, so that case falls through to the text.)
+							if (Clipboard.ContainsFileDropList() && Clipboard.GetFileDropList() != null)
 							{
 								foreach (var item in Clipboard.GetFileDropList())
 								{

@@ -68,6 +68,7 @@ namespace TresGrep.src.main
 			this.TimespanValue.TextChanged += this.TextUpdate;
 			this.Unit.SelectedIndexChanged += this.TextUpdate;
 			this.Operator.SelectedIndexChanged += this.TextUpdate;
+			this.TimestampType.SelectedIndexChanged += this.TextUpdate;
 
 			this.DatetimeFrom.Validated += this.Format;
 			this.DatetimeTo.Validated += this.Format;
@@ -131,6 +132,7 @@ namespace TresGrep.src.main
 
 			if (this.Cond != null)
 			{
+				this.Cond.TimestampType = (TimestampCond.TimestampTypeEnum)this.TimestampType.SelectedItem;
 				// Mirrors the result into the other mode's fields: a span fills in the computed
 				// from/to dates, and a date range fills the span text. These assignments raise
 				// TextUpdate again.

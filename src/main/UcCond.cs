@@ -991,6 +991,7 @@ namespace TresGrep.src.main {
     internal void ClearFavorites<T>(CondHistories.History<T> cond) where T : class, ICond {
       cond.Favorites = new T[0];
       cond.Recents = new T[0];
+      this.CondHistories.Save();
       UpdateComboHistories(cond);
     }
 
