@@ -59,6 +59,10 @@ namespace TresGrep.src.repl
                         // encode, then decodes back, so the retry text holds the replacement
                         // string in their place. If building the encoding throws, replacedText
                         // stays null and the retry falls back to UTF-8.
+                        // A replacement the code page cannot hold throws here (EncoderFallbackException
+                        // is an ArgumentException); Mono's I18N encoders would recurse on it until the
+                        // process dies.
+                        this.charCode.GetEncoding().GetBytes(replacement);
                         Encoding myEncoding = Encoding.GetEncoding(this.charCode.CodePage
                             , new EncoderReplacementFallback(replacement), new DecoderExceptionFallback());
                         replacedText = myEncoding.GetString(myEncoding.GetBytes(text));

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -111,6 +112,20 @@ namespace TresGrep.src.result {
 			if (text != null) {
 				Encoding encoding = (Encoding)charCode.GetEncoding().Clone();
 				encoding.EncoderFallback = EncoderFallback.ExceptionFallback;
+				// Mono's I18N encoders report the wrong character (Shift_JIS) or write '?' without
+				// throwing (EUC-JP, JIS), so each distinct non-ASCII character is tried alone first,
+				// and the first that does not encode is thrown as the encoder throws it on Windows.
+				var tried = new HashSet<string>();
+				for (int i = 0; i < text.Length; i++) {
+					if (text[i] < 0x80) continue;
+					string c = text.Substring(i, char.IsSurrogatePair(text, i) ? 2 : 1);
+					if (tried.Add(c) && !CanEncode(encoding, c)) {
+						EncoderFallbackBuffer buffer = EncoderFallback.ExceptionFallback.CreateFallbackBuffer();
+						if (c.Length == 2) buffer.Fallback(c[0], c[1], i);
+						buffer.Fallback(c[0], i);
+					}
+					i += c.Length - 1;
+				}
 				byte[] bytes = encoding.GetBytes(text);
 				byte[] bom = encoding.GetPreamble();
 				using (var stream = new FileStream(FileInfo.FullName, FileMode.Truncate, FileAccess.Write, FileShare.Read)) {
@@ -149,6 +164,15 @@ namespace TresGrep.src.result {
 			FileInfo.Refresh();
 			SetStamp();
 			Stat();
+		}
+
+		// c (one character or a surrogate pair, never '?') encodes and decodes back without '?'.
+		private static bool CanEncode(Encoding encoding, string c) {
+			try {
+				return encoding.GetString(encoding.GetBytes(c)).IndexOf('?') < 0;
+			} catch (ArgumentException) {
+				return false;
+			}
 		}
 
 		private void SetStamp() {
