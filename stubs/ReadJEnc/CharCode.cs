@@ -56,7 +56,9 @@ namespace Hnx8.ReadJEnc {
 		// One shared instance per CharCode, built on first use from CodePage. Text encodings are
 		// strict both ways: undecodable bytes throw DecoderFallbackException and unencodable
 		// characters EncoderFallbackException (Mono's I18N decoders ignore the decoder fallback;
-		// FileReader checks by round trip). Null for a kind with no encoding. A code page the
+		// FileReader checks by round trip. Some of its encoders ignore the encoder fallback or
+		// name the wrong character; GrepFile checks each character before it writes). Null for a
+		// kind with no encoding. A code page the
 		// platform lacks throws NotSupportedException (or ArgumentException).
 		public virtual Encoding GetEncoding() {
 			if (encoding == null && CodePage != 0) {

@@ -32,7 +32,7 @@ namespace TresGrep.Tests {
 		Action<Form> Setup;
 		readonly SynchronizationContext context = SynchronizationContext.Current;
 		readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
-		readonly HashSet<Form> handled = new HashSet<Form>();
+		readonly HashSet<Form> handled = new HashSet<Form>(), boxes = new HashSet<Form>();
 		readonly Form owner = new Form();
 		readonly Dictionary<string, object> settings = new Dictionary<string, object>();
 		MainForm main;
@@ -44,9 +44,9 @@ namespace TresGrep.Tests {
 			timer.Tick += delegate {
 				foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Visible && !handled.Contains(f)).ToList()) {
 					if (f.GetType().Name == "MessageBoxForm") {
-						handled.Add(f);
+						// Answered again on each tick until it closes: an answer given before its modal loop runs is lost.
 						string text = (string)f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
-						Dialogs.Add(text);
+						if (boxes.Add(f)) Dialogs.Add(text);
 						f.DialogResult = Answer(text);
 					} else if (f is EncodingConvertForm || f is LinebreakConvertForm || f is IndentConvertForm) {
 						handled.Add(f);
