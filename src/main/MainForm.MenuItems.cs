@@ -703,11 +703,17 @@ namespace TresGrep.src.main
 
                     印刷プレビュー.Click += delegate
                     {
-                        UcPreview.WebBrowserEx.ShowPrintPreviewDialog();
+                        if (UcPreview.WebBrowserEx.Document != null)
+                        {
+                            UcPreview.WebBrowserEx.ShowPrintPreviewDialog();
+                        }
                     };
                     印刷.Click += delegate
                     {
-                        UcPreview.WebBrowserEx.ShowPrintDialog();
+                        if (UcPreview.WebBrowserEx.Document != null)
+                        {
+                            UcPreview.WebBrowserEx.ShowPrintDialog();
+                        }
                     };
                     // All three zoom items share one handler. The key sequence each sends comes
                     // from its Tag: "^{+}", "^-" or "^0", which are Ctrl plus '+', '-' and '0' in

@@ -21,8 +21,8 @@ namespace TresGrep.src.main
 				{
 					// 選択文字列系は、メニュー表示中は強制抑止
 					var f = MainForm.UcPreview.WebBrowserEx.Selected() || !MainForm.PreviewMenu.DropDown.Visible;
-					// While this menu is open the browser selection cannot be checked reliably, so
-					// copy and grep-selection are always enabled then.
+					// While this menu is closed copy and grep-selection stay enabled, so their
+					// shortcuts work; while it is open they follow the browser selection.
 					コピー.Enabled = (f);
 					選択テキストでさらにGrep.Enabled = (f);
 					すべて選択.Enabled = MainForm.UcPreview.Open.Enabled;

@@ -109,7 +109,7 @@ namespace TresGrep.src.main {
 			});
 			外部ビューア追加 = new ToolStripMenuItemEx("外部ビューア追加(&A)", ExtViewerForm);
 			Title.DoubleClick += (sender, e) => {
-				if ((ModifierKeys & Keys.Alt) == Keys.Alt) {
+				if ((ModifierKeys & Keys.Alt) == Keys.Alt && WebBrowserEx.Document != null) {
 					using (StreamWriter sw = new StreamWriter(Program.GetFullPath("PreviewHtml_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".htm"), false)) {
 						sw.WriteLine(WebBrowserEx.Document.Body.Parent.OuterHtml);
 					}
