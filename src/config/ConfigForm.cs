@@ -392,7 +392,8 @@ namespace TresGrep.src.config
 					}
 					String destination = ShortcutDir(cb);
 					// スタートメニュー選択時の作成先フォルダ指定
-					if(sender == スタートメニュー){
+					// Mono has no Start menu folder (""): then there is no sub-folder to pick.
+					if(sender == スタートメニュー && destination != ""){
 						using(FolderBrowserDialog fb=new FolderBrowserDialog()){
 							fb.Description = "ショートカットの作成先";
 							fb.RootFolder = Environment.SpecialFolder.Programs;

@@ -364,6 +364,10 @@ namespace TresGrep.src.ctl {
                     var tsi = item.Component as ToolStripItem;
                     if (tsi != null) {
                         tsi.MouseHover += item.MouseHover;
+                        // Mono raises an item's MouseHover only on a strip that shows item tooltips,
+                        // which these strips do not; there the hint is shown on MouseEnter.
+                        if (Type.GetType("Mono.Runtime") != null)
+                            tsi.MouseEnter += item.MouseHover;
                         tsi.MouseDown += MouseDown;
                         tsi.MouseMove += MouseMove;
                         tsi.MouseLeave += MouseLeave;
@@ -405,6 +409,7 @@ namespace TresGrep.src.ctl {
                     var tsi = item.Component as ToolStripItem;
                     if (tsi != null) {
                         tsi.MouseHover -= item.MouseHover;
+                        tsi.MouseEnter -= item.MouseHover;
                         tsi.MouseDown -= MouseDown;
                         tsi.MouseMove -= MouseMove;
                         tsi.MouseLeave -= MouseLeave;

@@ -135,6 +135,9 @@ namespace TresGrep.src.main
 
         internal ToolHint.Manager InitToolHint()
         {
+            // The menu items take the shared drop-down, which only OnShown makes, and Mono refuses
+            // a null one.
+            DropDown = new ContextMenuStripEx(components, new System.Windows.Forms.ToolStripItem[] { new System.Windows.Forms.ToolStripSeparator() });
             InputModeMenuItems = new Def.InputModeMenuItems(this);
             ListMenuItems = new Def.ListMenuItems(this);
             Def.Set(this);

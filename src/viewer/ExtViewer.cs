@@ -740,7 +740,7 @@ namespace TresGrep.src.viewer
 			if (args == null || args.Length == 0) { return false; }
 
 			// パス指定のビューワーが存在しない
-			if (!File.Exists(FullPath) && FullPath.Contains("\\"))
+			if (!File.Exists(FullPath) && (FullPath.Contains("\\") || FullPath.Contains("/")))
 			{
 				System.Windows.Forms.MessageBox.Show(FullPath + " を起動できません。", Program.FileDescription,
 					System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
