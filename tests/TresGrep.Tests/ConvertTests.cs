@@ -47,6 +47,7 @@ namespace TresGrep.Tests {
 						// Answered again on each tick until it closes: an answer given before its modal loop runs is lost.
 						string text = (string)f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
 						if (boxes.Add(f)) Dialogs.Add(text);
+						f.DialogResult = DialogResult.None;
 						f.DialogResult = Answer(text);
 					} else if (f is EncodingConvertForm || f is LinebreakConvertForm || f is IndentConvertForm) {
 						handled.Add(f);

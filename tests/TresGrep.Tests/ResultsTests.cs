@@ -37,7 +37,7 @@ namespace TresGrep.Tests {
 			base.Dispose();
 		}
 
-		GrepResult Search() { return Run(Args("/d:" + Dir, "/c:foo").Cond); }
+		GrepResult Search() { return Run(Args("/cond", "/d:" + Dir, "/c:foo").Cond); }
 
 		static T Field<T>(object o, string name) {
 			return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
@@ -162,7 +162,7 @@ namespace TresGrep.Tests {
 
 		[Fact]
 		public void Window_list_shortcuts_and_export_menu_act_on_the_search_shown() {
-			var cc = Args("/d:" + Dir, "/c:foo", "/start");
+			var cc = Args("/cond", "/d:" + Dir, "/c:foo", "/start");
 			using (var form = new MainForm(cc.Cond, cc, true)) {
 				form.Show();
 				var matches = Field<ListViewEx>(form, "Matches");

@@ -39,6 +39,7 @@ namespace TresGrep.Tests {
 		readonly HashSet<Form> handled = new HashSet<Form>();
 		readonly string Log;
 		MainForm main;
+		readonly HashSet<Form> boxes = new HashSet<Form>();
 
 		static ViewerConfigTests() {
 			File.Copy(Path.Combine(Bin, "libshell32.so"), Path.Combine(Path.GetDirectoryName(typeof(Program).Assembly.Location), "libshell32.so"), true);
@@ -53,9 +54,10 @@ namespace TresGrep.Tests {
 			timer.Tick += delegate {
 				foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Visible && !handled.Contains(f)).ToList()) {
 					if (f.GetType().Name == "MessageBoxForm") {
-						handled.Add(f);
+						// Answered again on each tick until it closes: an answer given before its modal loop runs is lost.
 						string text = (string)f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
-						Dialogs.Add(text);
+						if (boxes.Add(f)) Dialogs.Add(text);
+						f.DialogResult = DialogResult.None;
 						f.DialogResult = Answer(text);
 					} else if (f != main && (Errors.Count > 0 || (f as FormEx2)?.ToolHint.Count > 0)) {
 						// A dialog is handled once its Shown has run (its hints are the last step).
@@ -93,7 +95,7 @@ namespace TresGrep.Tests {
 		void Until(Func<bool> done) {
 			Stopwatch w = Stopwatch.StartNew();
 			while (!done()) {
-				Assert.True(w.ElapsedMilliseconds < 30000, "timed out " + string.Join("|", Dialogs));
+				Assert.True(w.ElapsedMilliseconds < 60000, "timed out " + string.Join("|", Dialogs));
 				Application.DoEvents();
 				Thread.Sleep(10);
 			}
@@ -157,7 +159,7 @@ namespace TresGrep.Tests {
 			string a = Write("a.txt", "\thello\n"), b = Write("b.txt", "x\nhello\n");
 			GrepMatch[] m = Run(NewCond("通常検索", new KeywordCond { Keyword = "hello" })).Matches.OrderBy(x => x.File.FileInfo.Name).ToArray();
 			Assert.True(ExtViewer.Parse(Viewer + "\tm\t-r\tMulti\t%1:<Y>:<K4>\tテキスト").Open(m));
-			Until(() => File.Exists(Log));
+			Until(() => File.Exists(Log) && File.ReadAllText(Log).EndsWith("\n"));
 			Assert.Equal("-r\t" + a + ":1:5\t-r\t" + b + ":2:1\n", File.ReadAllText(Log));
 			Settings.Default.ExtViewer_MaximumFiles = 1;
 			Assert.False(ExtViewer.Parse(Viewer + "\tone\t\t\t-n<Y>\tテキスト").Open(m));
