@@ -23,6 +23,19 @@ namespace TresGrep.Properties {
         }
 
         /// <summary>
+        /// Mono writes a setting still at its default as an empty value, which reads back empty
+        /// (colours, fonts); set explicitly, every setting is written with its value.
+        /// </summary>
+        protected override void OnSettingsSaving(object sender, global::System.ComponentModel.CancelEventArgs e) {
+            if (Type.GetType("Mono.Runtime") != null) {
+                foreach (global::System.Configuration.SettingsProperty p in Properties) {
+                    this[p.Name] = this[p.Name];
+                }
+            }
+            base.OnSettingsSaving(sender, e);
+        }
+
+        /// <summary>
         /// User-scoped settings are stored per Windows user, and the attribute default applies
         /// until a value has been saved.
         /// </summary>
