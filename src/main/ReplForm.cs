@@ -1321,8 +1321,8 @@ namespace TresGrep.src.main
                         (c is WebBrowserEx && (c as WebBrowserEx).Selected());
                     コピー形式変更.Available = c is ListViewEx;
 
-                    前のファイル.Enabled = Find(m, true) >= 0;
-                    次のファイル.Enabled = Find(m, false) >= 0;
+                    前のファイル.Enabled = (ReplForm.TabControl.SelectedTab == ReplForm.TabFile ? Find(ReplForm.GrepFile, true) : Find(m, true)) >= 0;
+                    次のファイル.Enabled = (ReplForm.TabControl.SelectedTab == ReplForm.TabFile ? Find(ReplForm.GrepFile, false) : Find(m, false)) >= 0;
                     左の一覧タブ.Enabled = ReplForm.TabControl.SelectedTab == ReplForm.TabFile;
                     右の一覧タブ.Enabled = ReplForm.TabControl.SelectedTab == ReplForm.TabMatch;
                     並べ替え.Available = c is ListViewEx;
@@ -1332,9 +1332,9 @@ namespace TresGrep.src.main
                         c is WebBrowser;
                 }
 
-                private void Find<T>(bool up)
+                private void Find<T>(bool up) where T : class, IResultLine<T>
                 {
-                    ListViewManager<GrepMatch> m = ReplForm.GrepMatch;
+                    ListViewManager<T> m = (ReplForm.GrepFile as ListViewManager<T>) ?? (ReplForm.GrepMatch as ListViewManager<T>);
                     int index = Find(m, up);
                     if (index >= 0)
                     {
