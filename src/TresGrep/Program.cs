@@ -46,6 +46,8 @@ namespace TresGrep
             {
                 if (analyzedArgs.Reset)
                 {
+                    // Mono resets only the values already loaded, and reading one loads them all.
+                    var version = Settings.Default.Version;
                     Settings.Default.Reset();
                     Settings.Default.Version = Application.ProductVersion;
                     Settings.Default.Save();
@@ -159,7 +161,9 @@ namespace TresGrep
             {
                 // uint.MaxValue is the parent-process value for AttachConsole; when there is no
                 // parent console, output stays null and errors go to a message box instead.
-                var output = AttachConsole(uint.MaxValue) ? new StreamWriter(Console.OpenStandardOutput(), Encoding.Default) : null;
+                // Mono's Encoding.Default is UTF-8 with a BOM; like the ANSI code page on Windows,
+                // the console output starts without one.
+                var output = AttachConsole(uint.MaxValue) ? new StreamWriter(Console.OpenStandardOutput(), Encoding.Default is UTF8Encoding ? new UTF8Encoding(false) : Encoding.Default) : null;
                 try
                 {
                     var result = Grep.Execute(cc.Cond, GrepStatus.GREPPING);
