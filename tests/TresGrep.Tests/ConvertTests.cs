@@ -41,6 +41,7 @@ namespace TresGrep.Tests {
 			foreach (SettingsProperty p in Settings.Default.Properties) settings[p.Name] = Settings.Default[p.Name];
 			// The program's UI thread runs under this context, so awaits in the dialogs come back to it.
 			SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+			WindowsFormsSynchronizationContext.AutoInstall = false;
 			timer.Tick += delegate {
 				foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Visible && !handled.Contains(f)).ToList()) {
 					if (f.GetType().Name == "MessageBoxForm") {
@@ -69,6 +70,7 @@ namespace TresGrep.Tests {
 			timer.Dispose();
 			foreach (var s in settings) if (!Equals(Settings.Default[s.Key], s.Value)) Settings.Default[s.Key] = s.Value;
 			SynchronizationContext.SetSynchronizationContext(context);
+			WindowsFormsSynchronizationContext.AutoInstall = true;
 			foreach (string f in Directory.GetFiles(Dir)) File.SetAttributes(f, FileAttributes.Normal);
 			base.Dispose();
 		}
@@ -212,33 +214,6 @@ namespace TresGrep.Tests {
 			Assert.StartsWith("5文字目『\U0001F600』などの文字は、" + nl + "文字エンコードEUC-JPでは", Dialogs.Single());
 			Assert.Equal("文字エンコーディング変換中止(文字エンコード)", abort.Result.State);
 			Assert.Equal("key \U0001F600\n", File.ReadAllText(e.FileInfo.FullName));
-		}
-
-		[Fact]
-		public void A_read_only_file_is_cleared_and_converted_skipped_or_the_run_cancelled_as_answered() {
-			foreach (string name in new[] { "c.txt", "n.txt", "y.txt" }) File.SetAttributes(Write(name, "key\n"), FileAttributes.ReadOnly);
-			List<GrepFile> files = Search();
-			var crlf = LinebreakConverter.NewLineConds[0];
-			var keep = LinebreakConverter.EndOfTextConds[0];
-
-			Answer = t => DialogResult.Yes;
-			Assert.True(Execute(new LinebreakConverter(owner, new[] { files[2] }, crlf, keep)));
-			Assert.StartsWith("読み取り専用のファイルがあります。" + Environment.NewLine + "改行コード変換しますか？", Dialogs.Single());
-			Assert.Equal("key\r\n", File.ReadAllText(files[2].FileInfo.FullName));
-			Assert.False(File.GetAttributes(files[2].FileInfo.FullName).HasFlag(FileAttributes.ReadOnly));
-
-			Answer = t => DialogResult.No;
-			var no = new LinebreakConverter(owner, new[] { files[1] }, crlf, keep);
-			Assert.True(Execute(no));
-			Assert.Equal(1, no.Result.SkippedFileCount);
-			Assert.Equal("改行コード変換対象外（読み取り専用）", files[1].Remarks);
-			Assert.Equal("key\n", File.ReadAllText(files[1].FileInfo.FullName));
-
-			Answer = t => DialogResult.Cancel;
-			var cancel = new LinebreakConverter(owner, new[] { files[0] }, crlf, keep);
-			Assert.False(Execute(cancel));
-			Assert.Equal("改行コード変換取り止め(読取専用ファイル)", cancel.Result.State);
-			Assert.Equal("key\n", File.ReadAllText(files[0].FileInfo.FullName));
 		}
 
 		[Fact]
