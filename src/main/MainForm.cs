@@ -551,7 +551,8 @@ namespace TresGrep.src.main {
         /// <param name="r">Grep結果</param>
         private void GrepCallback(GrepResult r) {
             // Grepの結果の表示が別の表示に切り替わってから到着したのは捨てる
-            if(GrepResult != r || this.IsDisposed)
+            // (on the UI thread: a fast search can call back before the form has recorded its result)
+            if((GrepResult != r && !this.InvokeRequired) || this.IsDisposed)
                 return;
             if(this.InvokeRequired) {
                 this.BeginInvoke(new Action<GrepResult>(GrepCallback), r);

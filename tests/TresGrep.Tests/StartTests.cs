@@ -121,15 +121,15 @@ namespace TresGrep.Tests {
 			Assert.StartsWith("検索終了", Status(f));
 			Assert.Equal(1, Rows(f));
 
-			// Abort stops the search it finds running.
-			for (int i = 0; i < 4000; i++) Write("many/" + i + ".txt", "bar\n");
+			// Abort stops the search it finds running (a file that takes seconds to read).
+			string big = Write("big.txt", string.Concat(Enumerable.Repeat("bar line of text\n", 1500000)));
 			f.Execute.PerformClick();
 			Until(() => Status(f).StartsWith("検索中"));
 			f.Abort.PerformClick();
 			Until(() => f.Execute.Enabled);
 			Assert.StartsWith("検索中断", Status(f));
 			Assert.False(f.Abort.Enabled);
-			Directory.Delete(Path.Combine(Dir, "many"), true);
+			File.Delete(big);
 
 			// A changed condition searches again only while the realtime box is checked.
 			f.UcCond.IgnoreCase.PerformClick();
