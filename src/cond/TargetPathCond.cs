@@ -144,7 +144,7 @@ namespace TresGrep.src.cond
 
 			foreach (string path in Split(text)) {
 				string[] splitedPath = path
-						.Replace(@"\|", "|")
+						.Replace(@"\|", "|").Replace("/|", "|")
 						.Split(PathUtil.DIRECTORY_SEPARATOR, StringSplitOptions.RemoveEmptyEntries);
 				string rootPath = null;
 				int pathPos = 0;

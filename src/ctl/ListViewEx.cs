@@ -26,6 +26,17 @@ namespace TresGrep.src.ctl {
 		}
 
 		/// <summary>
+		/// Ctrl+A selects every row; the shortcut list shows it as a key the list handles itself.
+		/// </summary>
+		protected override void OnKeyDown(KeyEventArgs e) {
+			if (e.KeyData == (Keys.Control | Keys.A)) {
+				SelectAll();
+				e.Handled = true;
+			}
+			base.OnKeyDown(e);
+		}
+
+		/// <summary>
 		/// Makes the list recompute its scroll bars after its columns changed, which it otherwise
 		/// does only on the next resize: the width is changed by one pixel and back.
 		/// </summary>

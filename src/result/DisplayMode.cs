@@ -309,9 +309,9 @@ namespace TresGrep.src.result {
 
             internal
             static DisplayItem<GrepFile> FullName = new DisplayItem<GrepFile>("フルパス", 200, false, delegate (GrepFile f) {
-                // Directories get a trailing backslash so they can be told apart from files of the
+                // Directories get a trailing separator so they can be told apart from files of the
                 // same name.
-                return f.FileInfo.FullName + (f.FileInfo is DirectoryInfo ? "\\" : "");
+                return f.FileInfo.FullName + (f.FileInfo is DirectoryInfo ? Path.DirectorySeparatorChar.ToString() : "");
             });
             internal
             static DisplayItem<GrepFile> Directory = new DisplayItem<GrepFile>("フォルダ", 150, false, delegate (GrepFile f) {
@@ -327,7 +327,7 @@ namespace TresGrep.src.result {
             });
             internal
             static DisplayItem<GrepFile> FileName = new DisplayItem<GrepFile>("ファイル名", 150, true, delegate (GrepFile f) {
-                return f.FileInfo.Name + (f.FileInfo is DirectoryInfo ? "\\" : "");
+                return f.FileInfo.Name + (f.FileInfo is DirectoryInfo ? Path.DirectorySeparatorChar.ToString() : "");
             });
             internal
             static DisplayItem<GrepFile> Extension = new DisplayItem<GrepFile>("拡張子", 50, true, delegate (GrepFile f) {

@@ -116,6 +116,12 @@ namespace TresGrep.Tests {
 
 			Drop(uc.TargetPath.ComboBox, Dir);
 			Assert.Equal(Dir + "/", uc.TargetPath.ComboBox.Text);
+
+			// Two sibling folders are written as "<parent>/sub/|sub2/" and both are searched.
+			Write("sub2/d.txt", "foo\n");
+			Drop(uc.TargetPath.ComboBox, Path.Combine(Dir, "sub"), Path.Combine(Dir, "sub2"));
+			Assert.Equal(Dir + "/sub/|sub2/", uc.TargetPath.ComboBox.Text);
+			Assert.Equal(new[] { "b.txt", "d.txt" }, Found(Args("/cond", "/d:" + uc.TargetPath.ComboBox.Text, "/c:foo").Cond).OrderBy(n => n));
 		}
 
 		[Fact]

@@ -188,6 +188,11 @@ namespace TresGrep.Tests {
 				Assert.True(key(Keys.Control | Keys.C));
 				Assert.Equal(r.Matches[3].File.FileInfo.FullName + "(2,1):foo\tbar" + nl, Clipboard.GetText());
 
+				// Ctrl+A is left to the focused list, which selects every row.
+				Assert.False(key(Keys.Control | Keys.A));
+				Raise(matches, "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.A));
+				Assert.Equal(4, matches.SelectedIndices.Count);
+
 				var export = Field<object>(form, "ExportMenuItems");
 				Field<ToolStripMenuItemEx>(export, "タブ区切りで結果全件コピー").PerformClick();
 				Assert.Equal(new ExportMode.TSV(r, true).Execute(r), Clipboard.GetText());

@@ -36,7 +36,11 @@ namespace TresGrep.Tests {
 			Assert.Equal(new[] { "a.cs", "b.txt", "sub/", "sub/c.cs" }, Names(r));
 			Assert.Same(GrepFolder.CharCode, r.Files.Single(f => f.FileInfo is DirectoryInfo).CharCode);
 			c.GrepMode = GrepMode.Values.First(m => m.Name == "フォルダのみ探索");
-			Assert.Equal(new[] { "sub/" }, Names(Run(c)));
+			GrepFile sub = Run(c).Files.Single();
+			Assert.Equal("sub/", Rel(sub));
+			// The list's folder rows end in the separator, as the フォルダ column does.
+			Assert.Equal(new[] { "sub/", Path.Combine(Dir, "sub") + "/" },
+				new[] { "ファイル名", "フルパス" }.Select(n => DisplayMode.Match.GrepFile.First(d => d.Name == n).Text(sub)));
 		}
 
 		[Fact]
