@@ -16,7 +16,7 @@ namespace TresGrep.src.result {
 		internal GrepResult Root { get; private set; }
 		internal FileSystemInfo FileInfo { get; private set; }
 		/// <summary>
-		/// null when the search did not read the file.
+		/// null when the search did not read the file, until Refresh detects it.
 		/// </summary>
 		internal CharCode CharCode { get; private set; }
 		/// <summary>
@@ -85,6 +85,13 @@ namespace TresGrep.src.result {
 		/// </summary>
 		internal string Refresh(bool read) {
 			Stat();
+			// A file the search only listed gets its code detected here, as the search would.
+			if (CharCode == null && Exists && FileInfo is FileInfo) {
+				using (var reader = new Xdoc2txtUtil.FileReader(null, Root.Cond.Xdoc2txt)) {
+					reader.ReadJEnc = Root.Cond.ReadJEnc.Value;
+					CharCode = reader.Read(FileInfo as FileInfo);
+				}
+			}
 			if (!read || !Exists) {
 				return null;
 			}

@@ -168,6 +168,20 @@ namespace TresGrep.Tests {
 			Pump();
 			Assert.EndsWith("　【検索実行後にファイルが更新されています】", Info(main));
 			Assert.Equal(Settings.Default.BackColor_Warn, F<TextBox>(p, "FileInfo").BackColor);
+
+			// A file row of a scan mode (listed, not read) gets its code when shown, and 全行表示 reads it.
+			main.UcCond.GrepMode.ComboBox.SelectedItem = GrepMode.Values.First(m => m.Name == "ファイル探索");
+			main.Execute.PerformClick();
+			Pump(() => F<GrepResult>(main, "GrepResult") != r);
+			GrepFile listed = F<GrepResult>(Ready(main), "GrepResult").Files.Single(g => g.FileInfo.FullName == a);
+			p.PreviewAll.Checked = false;
+			F<TabControl>(main, "TabControl").SelectedTab = main.TabFile;
+			F<ListViewManager<GrepFile>>(main, "GrepFile").SelectedItem = listed;
+			Pump();
+			Assert.Equal("[ UTF-8N ]  37Byte 最終更新=" + XFormat.Format(File.GetLastWriteTime(a)), Info(main));
+			p.PreviewAll.PerformClick();
+			Assert.Same(listed, F<GrepFile>(p, "GrepFile"));
+			Assert.Equal(File.ReadAllText(a), listed.Refresh(true));
 		}
 
 		// The page PreviewHtmlUtil.Create builds from UcPreview's arguments: the whole text with
