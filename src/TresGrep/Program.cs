@@ -120,9 +120,9 @@ namespace TresGrep
                 {
                     // Ver1.23～ Windows10 Ver1703以降でのDPI倍率を推定
                     var key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Control Panel\Desktop\WindowMetrics");
-                    // -1 marks AppliedDPI as absent or not a DWORD, so it can never equal basicDpi
-                    // and the awareness call is skipped.
-                    var appliedDpi = (key.GetValueKind("AppliedDPI") == Microsoft.Win32.RegistryValueKind.DWord) ? (int)key.GetValue("AppliedDPI", -1) : -1;
+                    // -1 marks the key or AppliedDPI as absent or not a DWORD (read back as an int),
+                    // so it can never equal basicDpi and the awareness call is skipped.
+                    var appliedDpi = (key?.GetValue("AppliedDPI") is int dpi) ? dpi : -1;
                     // Small icons are 16 px at 96 DPI, so this infers the current DPI from their
                     // size; for example, 20 px icons give 20 * 96 / 16 = 120.
                     var basicDpi = SystemInformation.SmallIconSize.Width * 96 / 16;

@@ -82,9 +82,9 @@ namespace TresGrep.src.common {
         }
         lock (Thread) {
           // Current is cleared only if it is still this action. If Start replaced it meanwhile,
-          // the loop runs the new action without waiting.
+          // the loop runs the new action without waiting; once disposed, it leaves at once.
           var before = Interlocked.CompareExchange(ref Current, null, target);
-          if (before == target || before == null) {
+          if (!IsDisposed && (before == target || before == null)) {
             Monitor.Wait(Thread);
           }
         }

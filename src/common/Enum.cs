@@ -16,12 +16,13 @@ namespace TresGrep.src.common {
 				for (int i = 0; i < fields.Length; i++) {
 					names[i] = fields[i].Name;
 				}
-				Names = names;
 				var values = new TEnum[fields.Length];
 				for (int i = 0; i < fields.Length; i++) {
 					values[i] = (TEnum)fields[i].GetValue(null);
 				}
 				Values = values;
+				// Names is set last, so a thread that sees it set also sees Values.
+				Names = names;
 			}
 		}
 		/// <summary>

@@ -139,10 +139,17 @@ namespace TresGrep.src.common
 				using (Process process = Process.Start(procStartInfo))
 				{
 					// Standard output is read to the end before waiting; waiting first could block
-					// if the converter fills the pipe and stalls.
-					result = process.StandardOutput.ReadToEnd();
-					// The wait is capped at WaitForExit ms (20000 = 20 s); ExitCode is still read
-					// afterwards, and on a process that has not exited that call throws.
+					// if the converter fills the pipe and stalls. The read is capped at WaitForExit
+					// ms (20000 = 20 s); a converter that stalls longer is killed and fails.
+					var output = process.StandardOutput.ReadToEndAsync();
+					if (!output.Wait(Xdoc2txtUtil.Xdoc2txt.WaitForExit))
+					{
+						process.Kill();
+						return null;
+					}
+					result = output.Result;
+					// The wait is capped the same way; ExitCode is still read afterwards, and on a
+					// process that has not exited that call throws.
 					process.WaitForExit(Xdoc2txtUtil.Xdoc2txt.WaitForExit);
 					// An empty output counts as failure, so the caller falls back to normal
 					// detection instead of returning an empty document.

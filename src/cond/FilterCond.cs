@@ -347,11 +347,14 @@ namespace TresGrep.src.cond
                 {
                     names.Add(Path.GetFileName(fsi));
                 }
-                ProcessStartInfo psi = new ProcessStartInfo(GitExe_Path, "check-ignore --stdin");
+                // Names go both ways in UTF-8, and quotepath off makes git print non-ASCII names as
+                // they are instead of quoted octal escapes, so they match the names written.
+                ProcessStartInfo psi = new ProcessStartInfo(GitExe_Path, "-c core.quotepath=false check-ignore --stdin");
                 psi.CreateNoWindow = true; // コンソール・ウィンドウを開かない
                 psi.UseShellExecute = false;
                 psi.RedirectStandardInput = true;
                 psi.RedirectStandardOutput = true;
+                psi.StandardOutputEncoding = Encoding.UTF8;
                 psi.WorkingDirectory = dirName;
                 using (Process proc = Process.Start(psi))
                 {
@@ -371,7 +374,7 @@ namespace TresGrep.src.cond
                     proc.BeginOutputReadLine();
 
                     // Closing stdin tells check-ignore the input is done so it can exit.
-                    using (var sw = proc.StandardInput)
+                    using (var sw = new StreamWriter(proc.StandardInput.BaseStream, new UTF8Encoding(false)))
                     {
                         foreach (var name in names)
                         {

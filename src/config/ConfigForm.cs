@@ -159,10 +159,11 @@ namespace TresGrep.src.config
 			Fonts.MeasureItem += delegate(Object sender, MeasureItemEventArgs e){
 				if(e.Index > -1){
 					Settings<Font> item = Fonts.Items[e.Index] as Settings<Font>;
-					// The Font made for measuring is never disposed.
-					e.ItemHeight = TextRenderer.MeasureText(item.Name
-					                                        , new Font(item.Value.FontFamily, Fonts.Font.Size)
-					                                       ).Height+1;
+					using(Font font=new Font(item.Value.FontFamily, Fonts.Font.Size)){
+						e.ItemHeight = TextRenderer.MeasureText(item.Name
+						                                        , font
+						                                       ).Height+1;
+					}
 				}
 			};
 			Fonts.SelectedIndexChanged += delegate(Object sender, EventArgs e){

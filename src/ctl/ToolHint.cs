@@ -338,8 +338,8 @@ namespace TresGrep.src.ctl {
                 return (item.Component);
             }
             /// <summary>
-            /// Wires the item's event handlers when it is added; SetItem and RemoveItem unhook the
-            /// old item first, so handlers are never left on replaced or removed components.
+            /// Wires the item's event handlers when it is added; SetItem, RemoveItem and ClearItems
+            /// unhook the old items first, so handlers are never left on replaced or removed components.
             /// </summary>
             protected override void InsertItem(int index, ToolHint item) {
                 base.InsertItem(index, item);
@@ -355,6 +355,11 @@ namespace TresGrep.src.ctl {
             protected override void RemoveItem(int index) {
                 RemoveItem(Items[index]);
                 base.RemoveItem(index);
+            }
+            protected override void ClearItems() {
+                foreach (var item in Items)
+                    RemoveItem(item);
+                base.ClearItems();
             }
 
             private void InsertItem(ToolHint item) {

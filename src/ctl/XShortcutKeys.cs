@@ -68,7 +68,7 @@ namespace TresGrep.src.ctl
                 case '?': return Keys.OemQuestion;
                 case '@': return Keys.Oemtilde;
                 case '[': return Keys.OemOpenBrackets;
-                case '|': return Keys.OemPipe;
+                case '\\': return Keys.OemPipe;
                 case ']': return Keys.OemCloseBrackets;
                 case '^': return Keys.OemQuotes;
                 case '_': return Keys.OemBackslash;

@@ -320,7 +320,13 @@ namespace TresGrep.src.grep {
 						GrepResult.Completed = false;
 					}
 					if (this.Action != null) {
-						this.Action.Dispose();
+						// After a cancel the last file's task may still be running, so the Grep is
+						// disposed once that task has ended.
+						if (this.Task != null) {
+							this.Task.ContinueWith(t => this.Action.Dispose());
+						} else {
+							this.Action.Dispose();
+						}
 					}
 				}
 				return GrepResult;

@@ -177,20 +177,25 @@ namespace TresGrep.src.main
 					foreach (string file in d.FileNames)
 					{
 						FileInfo f = new FileInfo(file);
-						using (FileReader fr = new FileReader(f))
+						try
 						{
-							if (fr.Read(f) is CharCode.Text)
+							using (FileReader fr = new FileReader(f))
 							{
-								FilterCond cond = FilterCond.Read(fr.Text);
-								if (cond != null && !string.IsNullOrEmpty(cond.FilterName))
+								if (fr.Read(f) is CharCode.Text)
 								{
-									c.Add(cond);
-									continue;
+									FilterCond cond = FilterCond.Read(fr.Text);
+									if (cond != null && !string.IsNullOrEmpty(cond.FilterName))
+									{
+										c.Add(cond);
+										continue;
+									}
 								}
 							}
-							MessageBox.Show("有効なフィルタ設定を読み込めませんでした。" + Environment.NewLine + "ファイル名：" + file, Program.FileDescription, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-							return;
 						}
+						catch (Exception) { }
+						// Unreadable files and exceptions end in the same warning, as in Read.
+						MessageBox.Show("有効なフィルタ設定を読み込めませんでした。" + Environment.NewLine + "ファイル名：" + file, Program.FileDescription, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+						return;
 					}
 					foreach (FilterCond cond in c)
 						CondHistories.Append(cond, true);

@@ -57,7 +57,7 @@ namespace TresGrep.src.main
 							curmenu = null;
 						}
 						else
-						if (curmenu != null && 2 <= tabs.Length)
+						if (curmenu != null && s.StartsWith("\t") && 2 <= tabs.Length)
 						{
 							curmenu.ToolTipText = curmenu.ToolTipText + Environment.NewLine + tabs[1];
 						}

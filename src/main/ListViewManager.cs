@@ -193,6 +193,7 @@ namespace TresGrep.src.main
 
 			this.ColumnHeader(DisplayMode.DisplayColumns<T>());
 			PreserveSorting = DisplayMode.PreserveSorting<T>(Name, ref Sorting, ref SortOrder);
+			ListView.ResumeLayout();
 		}
 
 		/// 列ヘッダを更新

@@ -413,7 +413,7 @@ namespace TresGrep.src.main
 							{
 								UcCond.ClearFavorites(UcCond.CondHistories.TimestampCond);
 							})));
-						dd.Items.Add(new ToolStripMenuItemEx("サイズ条件履歴(&S)",
+						dd.Items.Add(new ToolStripMenuItemEx("サイズ条件履歴(&M)",
 							new EventHandler(delegate(object s2, EventArgs e2)
 							{
 								UcCond.ClearFavorites(UcCond.CondHistories.SizeCond);

@@ -1286,8 +1286,8 @@ namespace TresGrep.src.main {
           TargetPath.ComboBox.BackColor = Properties.Settings.Default.BackColor;
         }
         // The path error takes priority when the path is the target, or when no other error is
-        // present.
-        if (error == null || ValidationTarget.HasFlag(ValidationTargetEnum.TargetPath)) {
+        // present; a valid path leaves an earlier keyword or file-mask error in place.
+        if (pathError != null && (error == null || ValidationTarget.HasFlag(ValidationTargetEnum.TargetPath))) {
           error = pathError;
         }
         if (path != null) {

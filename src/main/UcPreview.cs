@@ -93,11 +93,11 @@ namespace TresGrep.src.main {
 		internal void OnShown(MainForm f) {
 			MainForm = f;
 			ExtViewer = ExtViewer.Get(CharCode.UTF8, null);
-			// Navigation runs off the UI thread; Init turns true only afterwards, and until then
-			// every Show returns without rendering. UpdateDesign is then run on the UI thread to
-			// render what became current meanwhile.
+			// Navigation is queued off the UI thread and run on it; Init turns true only afterwards,
+			// and until then every Show returns without rendering. UpdateDesign is then run on the
+			// UI thread to render what became current meanwhile.
 			ThreadPool.QueueUserWorkItem((state) => {
-				WebBrowserEx.Navigate("about:blank");
+				ThreadUtil.Invoke(this, new MethodInvoker(() => WebBrowserEx.Navigate("about:blank")));
 				Init = true;
 				ThreadUtil.Invoke(this, new MethodInvoker(UpdateDesign));
 			});

@@ -73,6 +73,10 @@ namespace TresGrep.src.repl
                 }
                 sb.Append(ch);
             }
+            // The last line has no line break after it, so its trailing whitespace is trimmed here.
+            int t = 0;
+            while (TrimTrailingWhiteSpace && sb.Length > 0 && IsWhiteSpace(sb[sb.Length - 1], ref t))
+                sb.Length--;
             // The file ends in whitespace with no line break after it, so the pending indent is
             // still written unless trimming is on.
             if ((indentLength > 0) && !TrimIndentOnlyLine && !TrimTrailingWhiteSpace)

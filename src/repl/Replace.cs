@@ -43,8 +43,8 @@ namespace TresGrep.src.repl
                 }
                 MessageBox("テキスト内容を置換できません。" + Environment.NewLine + "（" + reason + "）" + Environment.NewLine + f.FileInfo.FullName + Environment.NewLine + "一括置換を打ち切ります。", MessageBoxButtons.OK, MessageBoxIcon.Error);
 
-                // An existing remark is kept; the default text is used only when none is set.
-                f.Remarks = (f.Remarks ?? "置換失敗（正規表現置換）");
+                // The failure's own message is kept; the default text is used only when none is set.
+                f.Remarks = (replacedFile.Message ?? "置換失敗（正規表現置換）");
                 this.Result.FailedFileCount++;
 
                 throw new OperationCanceledException(f.Remarks, replacedFile.Exception);
@@ -374,10 +374,10 @@ namespace TresGrep.src.repl
                 // an earlier occurrence.
                 grepStart = this.Matches.Origin[i - 1].Index + this.Matches.Origin[i - 1].Length;
             }
-            if (!isLineGrep)
+            if (isLineGrep)
             {
-                // For non-line greps the range is narrowed to the match's own line: from the line
-                // start to the end of LineText.
+                // For line greps the range is narrowed to the match's own line, as the search saw
+                // it: from the line start to the end of LineText.
                 grepStart = Math.Max(grepStart, originGM.CharPos - originGM.Column);
                 grepEnd = originGM.CharPos - originGM.Column + originGM.LineText.Length;
             }

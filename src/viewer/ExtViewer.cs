@@ -254,10 +254,11 @@ namespace TresGrep.src.viewer
 				// sendto
 				string pf = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
 				string pfx86 = Environment.GetEnvironmentVariable("ProgramFiles");
-				// When the process is 32-bit, ProgramFiles names the x86 folder and GetFolderPath
-				// returns the same value, so ProgramW6432 supplies the 64-bit folder; the pair is
-				// then used to retry a shortcut target in the other Program Files folder.
-				if (pf == pfx86) { pfx86 = Environment.GetEnvironmentVariable("ProgramW6432"); } // 32bit以外で調整
+				// ProgramFiles and GetFolderPath name the same folder: the x86 one in a 32-bit process,
+				// where ProgramW6432 supplies the 64-bit folder, and the 64-bit one in a 64-bit
+				// process, where ProgramFiles(x86) supplies the x86 folder; the pair is then used to
+				// retry a shortcut target in the other Program Files folder.
+				if (pf == pfx86) { pfx86 = Environment.GetEnvironmentVariable(Environment.Is64BitProcess ? "ProgramFiles(x86)" : "ProgramW6432"); } // 32bit以外で調整
 				// Mono has no Send To folder (""): then there is nothing to import.
 				var sendTo = Environment.GetFolderPath(Environment.SpecialFolder.SendTo);
 				foreach (var fileinfo in Directory.Exists(sendTo) ? new DirectoryInfo(sendTo).EnumerateFiles() : new FileInfo[0])

@@ -487,9 +487,9 @@ namespace TresGrep.src.viewer {
             Control c = (f == Form.ActiveForm) ? f.ActiveControl : null;
             while (c != null && !c.Focused) {
                 c = (c is ContainerControl) ? ((ContainerControl)c).ActiveControl : null;
-                if (c is TextBox || c is ComboBox) {//フォーカスを持つと、スクロールバーが見えなくなってしまうため
-                    c = null;
-                }
+            }
+            if (c is TextBox || c is ComboBox) {//フォーカスを持つと、スクロールバーが見えなくなってしまうため
+                c = null;
             }
             Show(w, body, idx, c != null);
             if (c != null && c != w && w.Focused) {

@@ -52,12 +52,12 @@ namespace TresGrep.src.viewer
 			// Keep the previous viewer so it can be disposed once the new one has replaced it.
 			var prev = this.viewer;
 			this.viewer = cond;
+			if (prev != null) prev.Dispose();
 			//アイコン変更時
 			if (cond.Image != null)
 			{
-				// The previous viewer is disposed only when the new one has an icon. OK is enabled
-				// only then, so a path that yields no icon cannot be confirmed.
-				if (prev != null) prev.Dispose();
+				// OK is enabled only when the new viewer has an icon, so a path that yields no
+				// icon cannot be confirmed.
 				OK.Enabled = true;
 			}
 			else
@@ -269,8 +269,8 @@ namespace TresGrep.src.viewer
 		/// <summary>内容が更新されたらOKボタンを押せるようにする</summary>
 		private void TextChanged(object sender, EventArgs e)
 		{
-			//選択中ならＯＫ押せる
-			this.OK.Enabled = (this.viewer != null && !string.IsNullOrEmpty(this.ViewerName.Text));
+			//選択中ならＯＫ押せる（アイコンの取れないパスは不可）
+			this.OK.Enabled = (this.viewer != null && this.viewer.Image != null && !string.IsNullOrEmpty(this.ViewerName.Text));
 		}
 
 		/// <summary>

@@ -26,6 +26,7 @@ namespace TresGrep.Tests {
 
 		public new void Dispose() {
 			forms.ForEach(f => f.Dispose());
+			InsertRegexMenu.Init();
 			Settings.Default.Projects = savedProjects; Settings.Default.GitExe_Path = savedGit; Settings.Default.Grep_MaxFilesizeMB = savedMax;
 			Directory.Delete(prjDir, true);
 			base.Dispose();
@@ -242,15 +243,22 @@ namespace TresGrep.Tests {
 			c.SubFolderCond = Cond.SubFolderEnum.配下１階層;
 			c.HiddenCond = Cond.HiddenCondEnum.隠しファイルも検索;
 			string cond = Write("x.tgcond", c.ToHistoryString());
-			UcCond other = Window(p2).UcCond;
+			MainForm w = Window(p2);
+			UcCond other = w.UcCond;
 			Drop(other.TargetPath.ComboBox, cond);
 			Assert.Equal(c.ToHistoryString().Split('\n').Skip(2), other.CreateCond().ToHistoryString().Split('\n').Skip(2));
+			// A condition whose regex keyword is bad: its valid path leaves the keyword error in the status bar.
+			// (The regex insert menu looks beside the entry assembly, which the test host lacks: it gets an empty one.)
+			typeof(InsertRegexMenu).GetField("ContextMenuStripEx", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new ContextMenuStrip());
+			c.KeywordCond = new KeywordCond { Keyword = "foo(", KeywordRegex = true };
+			Drop(other.TargetPath.ComboBox, Write("bad.tgcond", c.ToHistoryString()));
+			Assert.StartsWith("キーワード正規表現：", w.ToolStripStatusLabel.Text);
 		}
 
 		[Fact]
 		public void Gitignore_filter_finds_git_and_skips_ignored_files() {
-			Write("a.txt", "foo\n"); Write("big.txt", "foo\n");
-			Write(".gitignore", "big.txt\n");
+			Write("a.txt", "foo\n"); Write("big.txt", "foo\n"); Write("日本.txt", "foo\n");
+			Write(".gitignore", "big.txt\n日本.txt\n");
 			Process.Start(new ProcessStartInfo("git", "init -q") { WorkingDirectory = Dir, UseShellExecute = false }).WaitForExit();
 			Settings.Default.GitExe_Path = "";
 			FilterCond.GitIgnore git = FilterCond.GitIgnore.Init();
@@ -265,6 +273,7 @@ namespace TresGrep.Tests {
 			Func<FileSystemInfo, bool> check = git.CreateFileChecker();
 			Assert.True(check(new FileInfo(Path.Combine(Dir, "a.txt"))));
 			Assert.False(check(new FileInfo(Path.Combine(Dir, "big.txt"))));
+			Assert.False(check(new FileInfo(Path.Combine(Dir, "日本.txt"))));
 		}
 	}
 }

@@ -159,6 +159,18 @@ namespace TresGrep.Tests {
 		}
 
 		[Fact]
+		public void A_line_regex_whose_lookahead_reaches_the_line_end_is_found_again_and_replaced() {
+			Write("t.txt", "id: 1;\r\nid: 2;\r\n");
+			typeof(InsertRegexMenu).GetField("ContextMenuStripEx", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new ContextMenuStrip());
+			Open("通常検索", new KeywordCond { Keyword = @"\d(?=;$)", KeywordRegex = true });
+			Assert.Equal(2, Matches.Count);
+			Click("KeywordRegex");
+			Get<ToolStripItem>(form, "ReplText").Text = "<$0>";
+			Assert.Equal(new[] { "一括置換しました。" }, Run());
+			Assert.Equal("id: <1>;\r\nid: <2>;\r\n", Read("t.txt"));
+		}
+
+		[Fact]
 		public void Line_mode_deletes_the_checked_lines_rolls_back_and_keeps_only_the_checked_ones() {
 			Write("l.txt", "keep one\r\nfoo delete me\r\nkeep two\r\nanother foo\r\nlast\r\n");
 			Open("行集約検索", new KeywordCond { Keyword = "foo" });

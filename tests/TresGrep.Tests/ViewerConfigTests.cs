@@ -241,6 +241,9 @@ namespace TresGrep.Tests {
 				path.Text = Path.Combine(Dir, "none.exe");
 				Assert.False(Get<Button>(f, "OK").Enabled);
 				Assert.Equal(Settings.Default.BackColor_Error, path.BackColor);
+				// A name typed for that path does not make it confirmable.
+				Get<TextBoxEx>(f, "ViewerName").Text = "none";
+				Assert.False(Get<Button>(f, "OK").Enabled);
 			}
 		}
 	}
