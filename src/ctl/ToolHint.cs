@@ -53,6 +53,11 @@ namespace TresGrep.src.ctl {
         }
 
         private void MouseHover(object sender, EventArgs e) {
+            // Mono's menu raises MouseHover even after it has closed; an item of a strip no longer
+            // shown gets no hint, whose DoEvents would take the quit message of a window closed
+            // from that menu.
+            if ((sender as ToolStripItem)?.Owner?.Visible == false)
+                return;
             if ((Control.ModifierKeys & Keys.Alt) == 0)//Alt時はアクセスキー表示中なので、通常のバルーン表示はしない
                 Show();
         }

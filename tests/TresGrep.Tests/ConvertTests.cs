@@ -40,7 +40,7 @@ namespace TresGrep.Tests {
 		public ConvertTests() {
 			foreach (SettingsProperty p in Settings.Default.Properties) settings[p.Name] = Settings.Default[p.Name];
 			// The program's UI thread runs under this context, so awaits in the dialogs come back to it.
-			SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+			SynchronizationContext.SetSynchronizationContext(new OwnerContext(owner));
 			WindowsFormsSynchronizationContext.AutoInstall = false;
 			timer.Tick += delegate {
 				foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Visible && !handled.Contains(f)).ToList()) {
@@ -73,6 +73,15 @@ namespace TresGrep.Tests {
 			WindowsFormsSynchronizationContext.AutoInstall = true;
 			foreach (string f in Directory.GetFiles(Dir)) File.SetAttributes(f, FileAttributes.Normal);
 			base.Dispose();
+		}
+
+		// Posts through the owner form to this test's thread, where the dialogs' modal loops run it.
+		// (Mono's WindowsFormsSynchronizationContext posts to the first thread that made one, and
+		// xunit runs the tests on more than one thread.)
+		class OwnerContext : SynchronizationContext {
+			readonly Control owner;
+			internal OwnerContext(Control owner) { this.owner = owner; }
+			public override void Post(SendOrPostCallback d, object state) { owner.BeginInvoke(d, state); }
 		}
 
 		static T Get<T>(object o, string name) where T : class {

@@ -22,10 +22,16 @@ namespace TresGrep.Tests {
 	/// </summary>
 	public abstract class GrepTestBase : IDisposable {
 		protected readonly string Dir = Path.Combine(Path.GetTempPath(), "tgtest_" + Guid.NewGuid().ToString("N"));
+		// Args and a window's search change the condition of the default project, which the next
+		// Args and window start from; it is put back afterwards.
+		readonly string cond = CondHistories.Default.Cond.ToHistoryString();
 
 		protected GrepTestBase() { Directory.CreateDirectory(Dir); }
 
-		public void Dispose() { Directory.Delete(Dir, true); }
+		public void Dispose() {
+			CondHistories.Default.Cond = Cond.Parse(cond);
+			Directory.Delete(Dir, true);
+		}
 
 		protected string Write(string name, string text, Encoding encoding = null) {
 			string path = Path.Combine(Dir, name);

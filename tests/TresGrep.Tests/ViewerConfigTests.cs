@@ -232,6 +232,9 @@ namespace TresGrep.Tests {
 			Raise(main.UcCond.Xdoc2txt, "OnMouseEnter", EventArgs.Empty);
 			Assert.Same(hints[main.UcCond.Xdoc2txt], Get<ToolHint>(hints, "Active"));
 			Assert.StartsWith("xdoc2txtでテキスト抽出検索", hints.ToolTip.ToolTipTitle);
+			// An item of a menu not shown gets none (Mono's closed menu still raises MouseHover).
+			Raise(Get<ToolStripItem>(Get<object>(main, "TargetMenuItems"), "終了"), "OnMouseHover", EventArgs.Empty);
+			Assert.Same(hints[main.UcCond.Xdoc2txt], Get<ToolHint>(hints, "Active"));
 			using (var f = new ExtViewerForm(null)) {
 				f.Show();
 				var path = Get<TextBoxEx>(f, "FullPath");
