@@ -115,7 +115,7 @@ namespace TresGrep.src.cond
             string option = "", path = "", file = "", time = "", size = "", subdir = "";
 
             List<string> filter = new List<string>();
-            string bchar = "", lang = "", mode = "", text1 = "";
+            string bchar = "", lang = "", mode = "", keyword = "";
 
             foreach (string t in LinebreakUtil.Split(text, StringSplitOptions.RemoveEmptyEntries))
             {
@@ -132,7 +132,7 @@ namespace TresGrep.src.cond
                 if (t.StartsWith("bchar:")) bchar = s;
                 if (t.StartsWith("lang:")) lang = s;
                 if (t.StartsWith("mode:")) mode = s;
-                if (t.StartsWith("text:")) text1 = s;
+                if (t.StartsWith("text:")) keyword = s;
             }
 
             c.FileMask = option.Contains("名");
@@ -163,7 +163,7 @@ namespace TresGrep.src.cond
             c.Binary1ByteCharCode = Xdoc2txtUtil.ParseCharCode(bchar);
             c.ReadJEnc = XTypeSafeEnum.TryParse(Xdoc2txtUtil.ReadJEnc.All, lang);
 
-            c.KeywordCond = KeywordCond.Parse(text1);
+            c.KeywordCond = KeywordCond.Parse(keyword);
 
             c.GrepMode = XTypeSafeEnum.TryParse(GrepMode.Values, mode);
 
