@@ -95,9 +95,8 @@ namespace TresGrep.src.grep {
 					// Once the line is mixed, the rest of the indent may be any mix of spaces and
 					// tabs.
 					while (pos < len) {
-						char c = text[pos];
-						ch = c;
-						if (!(c == SPACE || ch == TAB)) {
+						ch = text[pos];
+						if (!(ch == SPACE || ch == TAB)) {
 							break;
 						}
 						++pos;
