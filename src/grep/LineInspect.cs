@@ -74,8 +74,8 @@ namespace TresGrep.src.grep {
 						while (endPos < linePos.End && text[endPos] == ch) {
 							++endPos;
 						}
-						string lineText2 = linePos.LineText(text);
-						GrepMatch.Match GrepMatch2 = new GrepMatch.Match(i, Lines.Total, i - linePos.Start, endPos - i, lineText2) {
+						string lineText = linePos.LineText(text);
+						GrepMatch.Match GrepMatch2 = new GrepMatch.Match(i, Lines.Total, i - linePos.Start, endPos - i, lineText) {
 							Location = $"特殊空白文字検出【{ (int)ch:X4}】"
 						};
 						yield return GrepMatch2;
