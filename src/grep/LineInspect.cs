@@ -38,10 +38,9 @@ namespace TresGrep.src.grep {
 						// Reported only when a space comes before the last tab of the indent.
 						if (spcPos >= 0 && spcPos < text.LastIndexOf(TAB, linePos.IndentEnd - 1, linePos.IndentEnd - linePos.Start - 1)) {
 							string lineText = linePos.LineText(text);
-							GrepMatch.Match GrepMatch = new GrepMatch.Match(linePos.Start, Lines.Total, 0, linePos.IndentEnd - linePos.Start, lineText) {
+							yield return new GrepMatch.Match(linePos.Start, Lines.Total, 0, linePos.IndentEnd - linePos.Start, lineText) {
 								Location = "行内インデント文字混在"
 							};
-							yield return GrepMatch;
 						}
 					}
 				}
@@ -75,10 +74,9 @@ namespace TresGrep.src.grep {
 							++endPos;
 						}
 						string lineText = linePos.LineText(text);
-						GrepMatch.Match GrepMatch2 = new GrepMatch.Match(i, Lines.Total, i - linePos.Start, endPos - i, lineText) {
+						yield return new GrepMatch.Match(i, Lines.Total, i - linePos.Start, endPos - i, lineText) {
 							Location = $"特殊空白文字検出【{ (int)ch:X4}】"
 						};
-						yield return GrepMatch2;
 						i = endPos - 1;
 						break;
 					}
@@ -93,10 +91,9 @@ namespace TresGrep.src.grep {
 						if (newLineImproper || prevNewLineCharLen > 0 && (prevNewLineCharLen != newLineCharLen || text[linePos.Start - 1] != text[pos - 1])) {
 							string newLineCharName = $"【{(text[pos - 1] == '\r' ? "CR" : (text[pos - 1] == '\n' ? (text[linePos.End] == '\r' ? "CRLF" : "LF") : (text[pos - 1] == '\0' ? "NUL" : $"{(int)text[pos - 1]:X4}")))}】";
 							string lineText = text.Substring(linePos.Start, pos - linePos.Start);
-							GrepMatch.Match GrepMatch = new GrepMatch.Match(linePos.End, Lines.Total, linePos.End - linePos.Start, newLineCharLen, lineText) {
+							yield return new GrepMatch.Match(linePos.End, Lines.Total, linePos.End - linePos.Start, newLineCharLen, lineText) {
 								Location = $"{(newLineImproper ? "特殊改行文字検出" : "改行文字不一致")}{newLineCharName}"
 							};
-							yield return GrepMatch;
 						}
 					}
 					prevNewLineCharLen = newLineCharLen;
