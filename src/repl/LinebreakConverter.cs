@@ -63,11 +63,11 @@ namespace TresGrep.src.repl
 
             // The end-of-text rule returns null when no change is needed. Otherwise its result
             // replaces buf.
-            string text2 = endOfText.Value(buf, newline.Value);
-            if (text2 != null)
+            string endAdjusted = endOfText.Value(buf, newline.Value);
+            if (endAdjusted != null)
             {
                 damaged = true;
-                return text2;
+                return endAdjusted;
             }
             return buf;
         }
