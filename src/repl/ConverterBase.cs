@@ -179,8 +179,8 @@ namespace TresGrep.src.repl
                 #endregion
 
                 #region 登録
-                var reresult = Save(f, buf, message, damaged, matches);
-                if (reresult) Result.SuccessFileCount++;
+                var saved = Save(f, buf, message, damaged, matches);
+                if (saved) Result.SuccessFileCount++;
                 else Result.FailedFileCount++;
                 #endregion
             });
