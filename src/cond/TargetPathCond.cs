@@ -263,8 +263,8 @@ namespace TresGrep.src.cond
 							}
 						}
 					} else {
-						foreach (FileSystemInfo obj in Children_FSInfo) {
-							FileSystemInfo fsInfo = obj;
+						foreach (FileSystemInfo childFSInfo in Children_FSInfo) {
+							FileSystemInfo fsInfo = childFSInfo;
 							// Shortcuts at the last level are replaced by their target; a target
 							// that is neither file nor folder is reported by its name.
 							if (fsInfo is FileInfo && ShortcutFile.IsShortcutFile(fsInfo.Name)) {
@@ -286,7 +286,7 @@ namespace TresGrep.src.cond
 									continue;
 								}
 							}
-							yield return fsInfo != null ? fsInfo.FullName : obj.FullName;
+							yield return fsInfo != null ? fsInfo.FullName : childFSInfo.FullName;
 							processed = true;
 						}
 					}
