@@ -71,10 +71,10 @@ namespace TresGrep.src.grep {
 								match = match.NextMatch();
 								while (match != null) {
 									if (match.Length > 0){
-										var matches = GrepMatch(match, lineText, Lines.Total, detect.Start, location);
+										var m = GrepMatch(match, lineText, Lines.Total, detect.Start, location);
 										// The list only ever holds the first match, so Last() is
 										// that match.
-										firstMatches.Last().Length = (matches.CharPos + matches.Length) - firstMatches.Last().CharPos;
+										firstMatches.Last().Length = (m.CharPos + m.Length) - firstMatches.Last().CharPos;
 									}
 									match = match.NextMatch();
 								}
