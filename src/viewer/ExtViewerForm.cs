@@ -21,8 +21,8 @@ namespace TresGrep.src.viewer
 		internal string Filter = $"Exeファイル(*.exe)|*.exe";
 
 		/// <summary>設定初期化＆表示</summary>
-		/// <param name="cond">編集する定義情報</param>
-		public ExtViewerForm(ExtViewer cond)
+		/// <param name="viewer">編集する定義情報</param>
+		public ExtViewerForm(ExtViewer viewer)
 		{
 			InitializeComponent();
 			//幅・高さ変更不可
@@ -34,27 +34,27 @@ namespace TresGrep.src.viewer
 			//リスト値設定
 			this.Type.DataSource = Enum<ExtViewer.TypeEnum>.GetValues();
 			//現在保持しているビューアと各コントロールの值と関連付け
-			if (cond != null) Show(cond);
+			if (viewer != null) Show(viewer);
 		}
 
 		/// <summary>最新内容で各コントロールを更新</summary>
-		private void Show(ExtViewer cond)
+		private void Show(ExtViewer viewer)
 		{
-			// Writes each field of cond into its control. Changing these controls before OnShown
+			// Writes each field of viewer into its control. Changing these controls before OnShown
 			// fires no handlers, because they are attached only there.
-			this.FullPath.Text      = cond.FullPath;
-			this.Type.SelectedItem  = cond.Type;
-			this.Option.Text        = cond.Option;
-			this.Multi.Checked      = cond.Multi;
-			this.RowColOption.Text  = cond.RowColOption;
-			this.ViewerName.Text    = cond.ViewerName;
-			this.Title.Image        = cond.Image;
+			this.FullPath.Text      = viewer.FullPath;
+			this.Type.SelectedItem  = viewer.Type;
+			this.Option.Text        = viewer.Option;
+			this.Multi.Checked      = viewer.Multi;
+			this.RowColOption.Text  = viewer.RowColOption;
+			this.ViewerName.Text    = viewer.ViewerName;
+			this.Title.Image        = viewer.Image;
 			// Keep the previous viewer so it can be disposed once the new one has replaced it.
 			var prev = this.viewer;
-			this.viewer = cond;
+			this.viewer = viewer;
 			if (prev != null) prev.Dispose();
 			//アイコン変更時
-			if (cond.Image != null)
+			if (viewer.Image != null)
 			{
 				// OK is enabled only when the new viewer has an icon, so a path that yields no
 				// icon cannot be confirmed.
