@@ -127,7 +127,7 @@ namespace TresGrep.src.viewer
 			ViewerName.TextChanged += TextChanged;
 			Multi.CheckedChanged += TextChanged;
 			//ボタンイベント登録
-			OK.Click += Click;
+			OK.Click += OK_Click;
 			Cancel.Click += (sender, e) =>
 			{
 				// Only a new registration disposes the viewer built from the path. An edited
@@ -278,7 +278,7 @@ namespace TresGrep.src.viewer
 		/// </summary>
 		/// <param name="sender"></param>
 		/// <param name="e"></param>
-		private void Click(object sender, EventArgs e)
+		private void OK_Click(object sender, EventArgs e)
 		{
 			//ファイル新規登録時
 			if (FileDialog.Enabled)
