@@ -304,10 +304,10 @@ namespace TresGrep.src.viewer
 			var folder = Environment.GetFolderPath(Environment.SpecialFolder.SendTo);
 			// The shortcut is named after the display name, for example "MyViewer" becomes
 			// SendTo\MyViewer.lnk.
-			var files  = folder + @"\" + this.viewer.ViewerName + ".lnk";
+			var lnkPath = folder + @"\" + this.viewer.ViewerName + ".lnk";
 			// The Send To question is asked only for a new registration, only when no shortcut of
 			// that name exists, and only when the name is a valid file name.
-			if (FileDialog.Enabled && !System.IO.File.Exists(files) &&
+			if (FileDialog.Enabled && !System.IO.File.Exists(lnkPath) &&
 				this.viewer.ViewerName.IndexOfAny(System.IO.Path.GetInvalidFileNameChars()) == -1)
 			{
 				if (MessageBox.Show(
@@ -325,7 +325,7 @@ namespace TresGrep.src.viewer
 						return;
 					}
 					// LnkPath is set only after the shortcut was created.
-					this.viewer.LnkPath = files;
+					this.viewer.LnkPath = lnkPath;
 				}
 			}
 			//登録OK
