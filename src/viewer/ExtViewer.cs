@@ -330,8 +330,7 @@ namespace TresGrep.src.viewer
 					newest = false;
 				}
 			}
-			ExtViewer[] newall = newlist.ToArray();
-			All = newall;
+			All = newlist.ToArray();
 			Save();
 			return newest;
 		}
@@ -352,8 +351,7 @@ namespace TresGrep.src.viewer
 					removed = true;
 				}
 			}
-			ExtViewer[] newall = newlist.ToArray();
-			All = newall;
+			All = newlist.ToArray();
 			Save();
 			return removed;
 		}
