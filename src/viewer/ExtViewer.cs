@@ -105,9 +105,9 @@ namespace TresGrep.src.viewer
 			{
 				if (ExtViewer.OfficeFile == null)
 				{
-					Xdoc2txt Xdoc2txt = new Xdoc2txt();
+					Xdoc2txt xdoc2txt = new Xdoc2txt();
 					ExtViewer.OfficeFile = new ExtViewer("", TypeEnum.その他) {
-						Icon = ExtractAssociatedIcon(Xdoc2txt.Path) ?? Properties.Resources.File
+						Icon = ExtractAssociatedIcon(xdoc2txt.Path) ?? Properties.Resources.File
 					};
 				}
 				return ExtViewer.OfficeFile;
