@@ -630,15 +630,15 @@ namespace TresGrep.src.viewer
 				using (Hnx8.ReadJEnc.FileReader reader = new TresGrep.src.common.Xdoc2txtUtil.FileReader(null, true))
 				{
 					reader.Read(file.FileInfo as FileInfo);
-					string html = reader.Text;
-					if (html != null)
+					string text = reader.Text;
+					if (text != null)
 					{
 						var tmp = Program.GetFullPath("xdoc2txt変換結果.txt");
 						try
 						{
 							using (var writer = new StreamWriter(tmp))
 							{
-								writer.Write(html);
+								writer.Write(text);
 							}
 							return tmp;
 						}
