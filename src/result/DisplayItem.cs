@@ -91,11 +91,10 @@ namespace TresGrep.src.result {
         /// wins, and a missing or unparsable width keeps the default.
         /// </summary>
         internal ColumnHeader ColumnHeader(string listViewName, SortOrder o = SortOrder.None) {
-            DisplayItem<T> d = this;
             int width = Width;
             if (!String.IsNullOrEmpty(listViewName)) {
                 foreach (string v in LinebreakUtil.Split(Settings.Default.ColumnWidth, StringSplitOptions.RemoveEmptyEntries)) {
-                    if (v.StartsWith(listViewName + ":" + d.Name + "=")) {
+                    if (v.StartsWith(listViewName + ":" + Name + "=")) {
                         int? w = (v.Substring(v.IndexOf("=") + 1)).TryParse();
                         width = (w.HasValue) ? w.Value : width;
                         break;
@@ -103,7 +102,7 @@ namespace TresGrep.src.result {
                 }
             }
             return new ColumnHeader() {
-                Name = Name, Text = this.ColumnHeader(o), Width = width, TextAlign = d.TextAlign
+                Name = Name, Text = this.ColumnHeader(o), Width = width, TextAlign = TextAlign
             };
         }
         internal string ColumnHeader(SortOrder o) {
