@@ -52,7 +52,7 @@ namespace TresGrep.src.result {
             // Each cast goes through object so the generic type test compiles. The result is null
             // when T is neither GrepFile nor GrepMatch, and callers that enumerate it would then
             // fail.
-            return (object)this.GrepFile as Columns<T> ?? (object)this.GrepMatch as Columns<T> ?? (Columns<T>)null;
+            return (object)this.GrepFile as Columns<T> ?? (object)this.GrepMatch as Columns<T>;
         }
 
         string SettingKey<T>() where T : IResultLine<T> {
@@ -452,7 +452,7 @@ namespace TresGrep.src.result {
         class Matches : DisplayItem<GrepMatch> {
 
             private
-            Matches(DisplayItem<GrepFile> c, bool visible) : base(c.Name, (int)(ushort)c.Width, visible) {
+            Matches(DisplayItem<GrepFile> c, bool visible) : base(c.Name, c.Width, visible) {
 
                 // DisplayText, Text and ToSortKey are all forwarded, so sorting the match view by
                 // a file column sorts by the file's value.
