@@ -26,7 +26,7 @@ namespace TresGrep.src.result {
         internal
         static readonly DisplayMode Indent = new DisplayMode("検出箇所", Files.Indent);
         internal
-        static readonly DisplayMode ReplForm = new DisplayMode("一括置換", Files.MatchCount);
+        static readonly DisplayMode ReplForm = new DisplayMode(一括置換, Files.MatchCount);
 
         /////////////////////////////////////////////////////////////////////////////
 
