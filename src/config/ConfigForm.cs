@@ -223,7 +223,7 @@ namespace TresGrep.src.config
 			スタートメニュー.Click += new EventHandler(ShortcutFile);
 			送るメニュー.Click += new EventHandler(ShortcutFile);
 			IEのクイック起動バー.Click += new EventHandler(ShortcutFile);
-			Extension.Click += new EventHandler(AssociateExtecsion);
+			Extension.Click += new EventHandler(AssociateExtension);
 			// ボタン
 			OK.Click += delegate(Object sender, EventArgs e){
 				Save();
@@ -507,7 +507,7 @@ namespace TresGrep.src.config
 		/// <summary>
 		/// TresGrepファイルの関連付け/削除（チェックボックスのステートの初期設定）
 		/// </summary>
-		void AssociateExtecsion()
+		void AssociateExtension()
 		{
 			//レジストリの状況で設定する
 			Boolean isDefined = false;
@@ -532,7 +532,7 @@ namespace TresGrep.src.config
 		/// <summary>
 		/// TresGrepファイルの関連付け/削除
 		/// </summary>
-		void AssociateExtecsion(Object sender, EventArgs e)
+		void AssociateExtension(Object sender, EventArgs e)
 		{
 			// One .reg file per direction, written next to the executable. A stale file from an
 			// earlier run is deleted first so that reg.exe never imports old content.
@@ -589,7 +589,7 @@ namespace TresGrep.src.config
 			}
 			// The check state is read back from the registry, not trusted from the click. A
 			// cancelled prompt or a failed import still leaves the box showing the real state.
-			AssociateExtecsion(); // ファイルの関連付けを再確認
+			AssociateExtension(); // ファイルの関連付けを再確認
 		}
 
 		/// <summary>
@@ -630,7 +630,7 @@ namespace TresGrep.src.config
 			// 拡張子アイコン
 			this.Extension.Image = UacUtil.ExtractAssociatedIcon(true).ToBitmap();
 			// ファイルの関連付けを確認
-			AssociateExtecsion();
+			AssociateExtension();
 			// 外部ビューア
 			ExtViewer_MaximumFiles.Value = (Int32)Settings.Default.ExtViewer_MaximumFiles;
 			// 検索条件
