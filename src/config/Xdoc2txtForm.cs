@@ -217,7 +217,7 @@ namespace TresGrep.src.config
             }
             Properties.Settings.Default.Xdoc2txt_Extension = sb.ToString();
 
-            System.Text.StringBuilder sb2 = new System.Text.StringBuilder();
+            System.Text.StringBuilder iFilterExtensions = new System.Text.StringBuilder();
             // Nothing is saved when IFilter is disabled, because the exe lacks support or the path
             // is bad, even if extensions are typed. An empty string then reads back as unchecked.
             if (this.IFilter.Enabled && this.IFilter.Checked)
@@ -226,12 +226,12 @@ namespace TresGrep.src.config
                 // the same result. For example "doc\r\n.rtf" becomes ".doc,.rtf".
                 foreach (string s in this.IFilterExts.Text.Split(new char[] { ',', ';', '.', '\n', '\r', ' ' }, StringSplitOptions.RemoveEmptyEntries))
                 {
-                    if (sb2.Length > 0) sb2.Append(',');
-                    sb2.Append('.');
-                    sb2.Append(s);
+                    if (iFilterExtensions.Length > 0) iFilterExtensions.Append(',');
+                    iFilterExtensions.Append('.');
+                    iFilterExtensions.Append(s);
                 }
             }
-            Properties.Settings.Default.Xdoc2txt_IFilterExts = sb2.ToString();
+            Properties.Settings.Default.Xdoc2txt_IFilterExts = iFilterExtensions.ToString();
 
             // Setting DialogResult closes the modal dialog. Cancel leaves every setting untouched.
             this.DialogResult = DialogResult.OK;
