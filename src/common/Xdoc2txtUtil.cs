@@ -20,7 +20,7 @@ namespace TresGrep.src.common
 			}
 		}
 
-		internal static CharCode.Text ParseCharCode(string text)
+		internal static CharCode.Text ParseCharCode(string name)
 		{
 			// Scans the public static CharCode.Text fields by reflection, so new library encodings
 			// are found without listing them here.
@@ -30,10 +30,10 @@ namespace TresGrep.src.common
 				FieldInfo fieldInfo = fields[i];
 				if (fieldInfo.FieldType == typeof(CharCode.Text))
 				{
-					CharCode.Text text2 = fieldInfo.GetValue(null) as CharCode.Text;
-					if (text2.Name == text)
+					CharCode.Text charCode = fieldInfo.GetValue(null) as CharCode.Text;
+					if (charCode.Name == name)
 					{
-						return text2;
+						return charCode;
 					}
 				}
 			}
@@ -80,15 +80,15 @@ namespace TresGrep.src.common
 					catch (Exception) {}
 				}
 				this.Extension = new Dictionary<string, OfficeFile>();
-				string[] array = Settings.Default.Xdoc2txt_Extension.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-				for (int i = 0; i < array.Length; i++)
+				string[] extensions = Settings.Default.Xdoc2txt_Extension.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+				for (int i = 0; i < extensions.Length; i++)
 				{
-					string text = array[i];
+					string extension = extensions[i];
 					OfficeFile[] all = OfficeFile.All;
 					for (int j = 0; j < all.Length; j++)
 					{
 						OfficeFile officeFile = all[j];
-						if (string.Equals(text, officeFile.Extension, StringComparison.OrdinalIgnoreCase))
+						if (string.Equals(extension, officeFile.Extension, StringComparison.OrdinalIgnoreCase))
 						{
 							// The key is the table's spelling, not the setting's, so lookups with
 							// a lowercased file extension match.
@@ -99,15 +99,15 @@ namespace TresGrep.src.common
 				}
 				if (this.IFilter)
 				{
-					array = Settings.Default.Xdoc2txt_IFilterExts.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-					for (int i = 0; i < array.Length; i++)
+					extensions = Settings.Default.Xdoc2txt_IFilterExts.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+					for (int i = 0; i < extensions.Length; i++)
 					{
-						string text2 = array[i];
+						string extension = extensions[i];
 						// Entries without a leading dot are dropped. IFilter entries override any
 						// same-extension office entry added above.
-						if (text2.StartsWith("."))
+						if (extension.StartsWith("."))
 						{
-							this.Extension[text2.ToLower()] = OfficeFile.IFilter;
+							this.Extension[extension.ToLower()] = OfficeFile.IFilter;
 						}
 					}
 				}
@@ -117,10 +117,10 @@ namespace TresGrep.src.common
 					OfficeFile[] all = OfficeFile.All;
 					for (int j = 0; j < all.Length; j++)
 					{
-						OfficeFile officeFile2 = all[j];
-						if (officeFile2.IsDefault)
+						OfficeFile officeFile = all[j];
+						if (officeFile.IsDefault)
 						{
-							this.Extension[officeFile2.Extension] = officeFile2;
+							this.Extension[officeFile.Extension] = officeFile;
 						}
 					}
 				}
@@ -346,10 +346,10 @@ namespace TresGrep.src.common
 				{
 					// The converter is tried before byte-level detection; if it fails or returns
 					// nothing, normal preamble detection runs.
-					string text = file.Extension.ToLower();
-					if (this.Xdoc2txt.Extension.ContainsKey(text))
+					string extension = file.Extension.ToLower();
+					if (this.Xdoc2txt.Extension.ContainsKey(extension))
 					{
-						Xdoc2txtUtil.OfficeFile officeFile = this.Xdoc2txt.Extension[text];
+						Xdoc2txtUtil.OfficeFile officeFile = this.Xdoc2txt.Extension[extension];
 						this.text = this.Xdoc2txt.Read(file.FullName, officeFile);
 						if (this.text != null)
 						{
