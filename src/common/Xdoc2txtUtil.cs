@@ -16,7 +16,7 @@ namespace TresGrep.src.common
 
 		internal static string Default {
 			get {
-				return PathUtil.GetDirectoryName(Assembly.GetEntryAssembly().Location) + "xdoc2txt.exe";
+				return PathUtil.GetDirectoryName(Assembly.GetEntryAssembly().Location) + XDOC2TXT_FILENAME;
 			}
 		}
 
@@ -66,7 +66,7 @@ namespace TresGrep.src.common
 				}
 				// Only a file named exactly xdoc2txt.exe (ignoring case) is accepted. Otherwise
 				// Path stays null, and FileReader treats the converter as absent.
-				if (path != null && File.Exists(path) && path.Substring(path.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1).ToLower() == "xdoc2txt.exe")
+				if (path != null && File.Exists(path) && path.Substring(path.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1).ToLower() == XDOC2TXT_FILENAME)
 				{
 					try
 					{
