@@ -32,7 +32,7 @@ namespace TresGrep.src.ctl {
 
             // WM_MOUSEACTIVATE answering MA_ACTIVATEANDEAT (2) would swallow the first click on an
             // inactive window. Changing it to MA_ACTIVATE (1) lets that click reach the button.
-            if (m.Msg == 0x21 && (int)(IntPtr)m.Result == 2) {
+            if (m.Msg == 0x21 && (int)m.Result == 2) {
                 m.Result = (IntPtr)1;
             }
         }
