@@ -45,7 +45,7 @@ namespace TresGrep.src.ctl {
         protected override void WndProc(ref Message m) {
             base.WndProc(ref m);
             // WM_PAINT
-            if (m.Msg == 0xf && String.IsNullOrEmpty(this.Text) && !String.IsNullOrEmpty(WatermarkText)) {
+            if (m.Msg == WinMSG.WM_PAINT && String.IsNullOrEmpty(this.Text) && !String.IsNullOrEmpty(WatermarkText)) {
                 // テキストが空の場合はWatermarkTextを表示する
                 using (Graphics graphics = Graphics.FromHwnd(Handle)) {
                     Rectangle rect = ClientRectangle;
@@ -63,7 +63,7 @@ namespace TresGrep.src.ctl {
 
                     TextRenderer.DrawText(graphics, WatermarkText, this.Font, rect, SystemColors.GrayText, flags);
                 }
-            } else if (m.Msg == 0xf) {
+            } else if (m.Msg == WinMSG.WM_PAINT) {
                 // 改行マーク、タブマークを描画する
                 if (this.Multiline && this._showEOL) {
                     // Line-end marks are drawn only for multiline boxes, because a single-line box
@@ -77,7 +77,7 @@ namespace TresGrep.src.ctl {
                 // スクロール、キー入力、クリック、ホイール時はマークを再描画する
                 if (m.Msg == 276 ||
                     m.Msg == 277 ||
-                    m.Msg == 256 ||
+                    m.Msg == WinMSG.WM_KEYDOWN ||
                     m.Msg == 514 ||
                     m.Msg == 522) {
                     Invalidate();
