@@ -23,8 +23,8 @@ namespace TresGrep.src.ctl
             } else {
                 // Keys.D0 is 48 and Keys.NumPad0 is 96, so subtracting them yields the digit; keys
                 // not listed fall back to the enum converter's name.
-                return result + (((key_data >= Keys.D0) && (key_data <= Keys.D9)) ? (((int)key_data) - 48).ToString()
-                    : ((key_data >= Keys.NumPad0) && (key_data <= Keys.NumPad9)) ? "ﾃﾝｷ-" + (((int)key_data) - 96).ToString()
+                return result + (((key_data >= Keys.D0) && (key_data <= Keys.D9)) ? (((int)key_data) - (int)Keys.D0).ToString()
+                    : ((key_data >= Keys.NumPad0) && (key_data <= Keys.NumPad9)) ? "ﾃﾝｷ-" + (((int)key_data) - (int)Keys.NumPad0).ToString()
                     : ((key_data == Keys.OemBackslash)) ? @"'_'"
                     : ((key_data == Keys.OemQuotes)) ? @"'^'"
                     : ((key_data == Keys.OemCloseBrackets)) ? @"']'"
