@@ -54,25 +54,25 @@ namespace TresGrep.src.ctl {
 					g = (g * 27 + (foreColor.G * 5)) >> 5;
 					b = (b * 27 + (foreColor.B * 5)) >> 5;
 				}
-				using (SolidBrush b2 = new SolidBrush(Color.FromArgb(r, g, b))) {
-					e.Graphics.FillRectangle(b2, e.Bounds);
+				using (SolidBrush brush = new SolidBrush(Color.FromArgb(r, g, b))) {
+					e.Graphics.FillRectangle(brush, e.Bounds);
 				}
 			}
 
-			Font boldFont = e.Font;
+			Font font = e.Font;
 			if (OwnerDrawFontDecisionMethod != null) {
-				boldFont = OwnerDrawFontDecisionMethod(e);
+				font = OwnerDrawFontDecisionMethod(e);
 			}
 
-			if (Item != null && boldFont != null) {
+			if (Item != null && font != null) {
 				String text = this.GetItemText(Item);
 				// Line breaks are removed so each item draws as a single line.
 				text = text.Replace("\r", "").Replace("\n", "");
 				// NoPrefix shows '&' literally. The rectangle is raised by one pixel with
 				// bottom-aligned text.
 				TextFormatFlags flags = TextFormatFlags.Bottom | TextFormatFlags.NoPrefix;
-				Rectangle rect2 = new Rectangle(e.Bounds.X, e.Bounds.Y - 1, e.Bounds.Width, e.Bounds.Height);
-				TextRenderer.DrawText(e.Graphics, text, boldFont, rect2, foreColor, flags);
+				Rectangle rect = new Rectangle(e.Bounds.X, e.Bounds.Y - 1, e.Bounds.Width, e.Bounds.Height);
+				TextRenderer.DrawText(e.Graphics, text, font, rect, foreColor, flags);
 			}
 			e.DrawFocusRectangle();
 		}
