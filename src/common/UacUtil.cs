@@ -46,7 +46,7 @@ namespace TresGrep.src.common {
 
     [DllImport("shell32.dll", CharSet = CharSet.Unicode)]
     private static extern void SHGetStockIconInfo(uint siid, uint uFlags, ref SHSTOCKICONINFO sii);
-    internal static Icon ExtractAssociatedIcon(bool small) {
+    internal static Icon GetShieldIcon(bool small) {
       var info = new SHSTOCKICONINFO();
       // The size must be filled in before the call.
       info.cbSize = Marshal.SizeOf(info);

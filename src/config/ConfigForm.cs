@@ -628,7 +628,7 @@ namespace TresGrep.src.config
 			Load(送るメニュー);
 			Load(IEのクイック起動バー);
 			// 拡張子アイコン
-			this.Extension.Image = UacUtil.ExtractAssociatedIcon(true).ToBitmap();
+			this.Extension.Image = UacUtil.GetShieldIcon(true).ToBitmap();
 			// ファイルの関連付けを確認
 			AssociateExtension();
 			// 外部ビューア
