@@ -69,7 +69,7 @@ namespace TresGrep.src.ctl {
 		}
 
 		protected override void OnItemClicked(ToolStripItemClickedEventArgs e) {
-			bool b = this.AutoClose;
+			bool autoClose = this.AutoClose;
 			// Check-on-click items keep the menu open. AutoClose is off only for the base call and
 			// then restored.
 			if (e.ClickedItem is ToolStripMenuItem
@@ -78,7 +78,7 @@ namespace TresGrep.src.ctl {
 				this.AutoClose = false;
 			}
 			base.OnItemClicked(e);
-			this.AutoClose = b;
+			this.AutoClose = autoClose;
 		}
 
 		//マウスが乗っている場合はOnMouseEnterを呼ぶ。
