@@ -220,9 +220,9 @@ namespace TresGrep.src.ctl {
                 var xfocolor = Color.FromArgb((fcolor.R + bcolor.R * 3) / 4, (fcolor.G + bcolor.G * 3) / 4, (fcolor.B + bcolor.B * 3) / 4);
                 if (Font == null)
                     Font = new Font("Consolas", 10.5f, FontStyle.Bold);
-                using (var v = form.CreateGraphics()) {
+                using (var graphics = form.CreateGraphics()) {
                     // Scales the fixed 12×16 badge to the form DPI. At 144 DPI this gives 18×25.
-                    ToolTipSize = new Size((int)(12.0f * v.DpiX / 96.0f), (int)(16.0f * v.DpiY / 96.0f) + 1);
+                    ToolTipSize = new Size((int)(12.0f * graphics.DpiX / 96.0f), (int)(16.0f * graphics.DpiY / 96.0f) + 1);
                 }
 
                 foreach (var x in keys) {
