@@ -26,8 +26,8 @@ namespace TresGrep.src.common {
         /// </summary>
         public static T TryParse<T>(this ICollection<T> values, string value) where T : ITypeSafeEnum {
             if (!TryParse(values, value, out T v)) {
-                foreach (T v1 in values) {  //初回の要素を返す
-                    return v1;
+                foreach (T first in values) {  //初回の要素を返す
+                    return first;
                 }
             }
             return v;
