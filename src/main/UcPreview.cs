@@ -148,9 +148,9 @@ namespace TresGrep.src.main {
 		}
 
 		public void CallBack(int index) {
-			// Index -1 comes from the "設定変更" link built with PreviewHtmlUtil.Append(sb, -1, ...).
+			// Index -1 comes from the "設定変更" link built with PreviewHtmlUtil.Append(sb, CALLBACK_INDEX_SETTINGDIALOG, ...).
 			if (index == CALLBACK_INDEX_SETTINGDIALOG) {
-				ConfigForm.Show(0); // 設定ダイアログ表示
+				ConfigForm.Show(ConfigForm.Tab.表示); // 設定ダイアログ表示
 				return;
 			}
 			var matches = GrepMatch;
@@ -512,7 +512,7 @@ namespace TresGrep.src.main {
 							.Append("（").Append(msg)
 							.Append(PreviewAll.Checked ? "のファイルは、即時全行プレビューはしません" : "のファイルです。全行表示には多少時間がかかります")
 							.Append("）");
-						PreviewHtmlUtil.Append(sb, -1, "url", "設定変更", "設定ダイアログを表示します");
+						PreviewHtmlUtil.Append(sb, CALLBACK_INDEX_SETTINGDIALOG, "url", "設定変更", "設定ダイアログを表示します");
 						sb.Append("</div>");
 					} else if (file.CharCode is Xdoc2txtUtil.OfficeFile) {
 						sb.Append("<div>（Office/PDF等のファイルです）</div>");
