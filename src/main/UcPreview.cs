@@ -533,7 +533,7 @@ namespace TresGrep.src.main {
 			// CheckOnClick doubles as state: true after a full-text preview or when no external
 			// viewer applies, false when only a line excerpt of an openable file is shown, so the
 			// next PreviewAll click forces a full preview.
-			PreviewAll.CheckOnClick = (openBtn ? 0 : 1) == 1;
+			PreviewAll.CheckOnClick = !openBtn;
 		}
 
 		private bool Show(string body, int? idx) {
