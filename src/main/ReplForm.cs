@@ -355,14 +355,14 @@ namespace TresGrep.src.main
                 return;
             }
 
-            String s1 = XFormat.Format(r.TotalFileCount);
-            String s2 = XFormat.Format(r.ProcessedFileCount);
+            String total = XFormat.Format(r.TotalFileCount);
+            String processed = XFormat.Format(r.ProcessedFileCount);
             StringBuilder b = new StringBuilder(r.State);
             if (r.ProcessedFileCount > 0)
             {
                 // Pads the processed count to the width of the total so the status text does not
                 // jitter. For example, total "1,234" and processed "12" give 5-2+1 = 4 spaces.
-                b.Append(' ', s1.Length - s2.Length + 1).Append(s2).Append('/').Append(s1).Append("ファイル\u3000");
+                b.Append(' ', total.Length - processed.Length + 1).Append(processed).Append('/').Append(total).Append("ファイル\u3000");
                 if (r.SuccessFileCount > 0)
                 {
                     b.AppendFormat("成功:{0}ファイル ", XFormat.Format(r.SuccessFileCount));
