@@ -521,14 +521,13 @@ namespace TresGrep.src.main
         {
             // Exit is disabled while a replacement runs, so Execute stays off until the run ends.
             Execute.Enabled = GrepMatch.CheckedItems.Count > 0 && Exit.Enabled;
-            String Text = String.Format("選択：{0}/{1}件({2}/{3}ファイル)\u3000置換済：{4}件({5}ファイル)\u3000今回置換操作実行：{6}件({7}ファイル)",
+            Summary.Text = String.Format("選択：{0}/{1}件({2}/{3}ファイル)\u3000置換済：{4}件({5}ファイル)\u3000今回置換操作実行：{6}件({7}ファイル)",
                 XFormat.Format(GrepMatch.CheckedItems.Count), XFormat.Format(GrepMatch.Items.Count),
                 XFormat.Format(TresGrep.src.result.GrepMatch.Distinct<GrepFile>(GrepMatch.CheckedItems).Count), XFormat.Format(GrepFile.Items.Count),
                 XFormat.Format(GrepMatch.Items.Count(m => m.Default != null)),
                 XFormat.Format(GrepFile.Items.Count(f => f.Replaced)),
                 XFormat.Format(Replaced.Count),
                 XFormat.Format(TresGrep.src.result.GrepMatch.Distinct<GrepFile>(Replaced).Count));
-            Summary.Text = Text;
         }
 
         private void Validate(object sender, EventArgs e)
