@@ -250,7 +250,7 @@ namespace TresGrep.src.main
 
             // Called from the preview with a match index inside the current file; it selects that
             // match in the list.
-            Action<int> TextChanged = delegate(int index)
+            Action<int> SelectMatch = delegate(int index)
             {
                 if (ReplacedFile != null)
                 {
@@ -260,11 +260,11 @@ namespace TresGrep.src.main
             };
 
             Task0.Wait();
-            PreviewHtmlUtil.Init(W0, TextChanged);
+            PreviewHtmlUtil.Init(W0, SelectMatch);
             Task1.Wait();
-            PreviewHtmlUtil.Init(W1, TextChanged);
+            PreviewHtmlUtil.Init(W1, SelectMatch);
             Task2.Wait();
-            PreviewHtmlUtil.Init(W2, TextChanged);
+            PreviewHtmlUtil.Init(W2, SelectMatch);
 
             // The first selection triggers the first preview after the browsers are initialised.
             if (GrepMatch.Items.Count > 0)
