@@ -91,8 +91,7 @@ namespace TresGrep.src.main {
 		private void OnShown() {
 			// コントロールの初期化・イベントハンドラの登録
 			this.Encoding.SelectedIndexChanged+=(s2,e2) => {
-				string v=this.Encoding.Text;
-				this.Fallback.Enabled=v.Contains("UTF")==false;
+				this.Fallback.Enabled=this.Encoding.Text.Contains("UTF")==false;
 			};
 			this.Execute.Click+=this.Start;
 			this.Abort.Click+=(sender,e) => {
