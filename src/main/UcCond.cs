@@ -497,7 +497,7 @@ namespace TresGrep.src.main {
         var handler = new EventHandler((s2, e2) => {
           // Reads the check items by index: 2 is UTF-16LE and 3 is image, so their order in the
           // rebuild below must not change.
-          BinaryCond = (Cond.BinaryCondEnum)(((this.MainForm.DropDown.Items[2] as ToolStripMenuItem).Checked ? Cond.BinaryCondEnum.UTF16LEの２バイトデータを解読 : 0) | ((this.MainForm.DropDown.Items[3] as ToolStripMenuItem).Checked ? Cond.BinaryCondEnum.画像ファイル内も解読 : 0));
+          BinaryCond = ((this.MainForm.DropDown.Items[2] as ToolStripMenuItem).Checked ? Cond.BinaryCondEnum.UTF16LEの２バイトデータを解読 : 0) | ((this.MainForm.DropDown.Items[3] as ToolStripMenuItem).Checked ? Cond.BinaryCondEnum.画像ファイル内も解読 : 0);
         });
         this.MainForm.DropDown.Items.Clear();
         this.MainForm.DropDown.Items.Add(new ToolStripMenuItemEx("バイナリファイルも検索(&B)", (s2, e2) => {
