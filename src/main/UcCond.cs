@@ -415,8 +415,7 @@ namespace TresGrep.src.main {
           // The new filter set is rebuilt from every checked item, so order follows the menu.
           foreach (ToolStripItem m in MainForm.DropDown.Items) {
             if (m is ToolStripMenuItem && (m as ToolStripMenuItem).Checked) {
-              var f = m.Tag as FilterCond;
-              l.Add(f);
+              l.Add(m.Tag as FilterCond);
             }
           }
           this.Filters = l.ToArray();
