@@ -254,8 +254,7 @@ namespace TresGrep.src.main
             {
                 if (ReplacedFile != null)
                 {
-                    GrepMatch current = Current.File.GrepMatch[index];
-                    GrepMatch.SelectedItem = current;
+                    GrepMatch.SelectedItem = Current.File.GrepMatch[index];
                 }
             };
 
@@ -1416,8 +1415,7 @@ namespace TresGrep.src.main
                     WebBrowserEx w = ReplForm.FocusedItem() as WebBrowserEx;
                     if (w != null)
                     {
-                        String Style = (sender as ToolStripMenuItem).Tag as String;
-                        w.SendKeys(Style);
+                        w.SendKeys((sender as ToolStripMenuItem).Tag as String);
                     }
                 }
             }
