@@ -1,6 +1,6 @@
 // Stand-in for the outside library Hnx8.ReadJEnc (encoding detection), written from its callers
 // in this program. A ReadJEnc is a detection profile: the non-Unicode encodings a file without
-// a BOM is tried in, as listed in the 判別対象言語 tooltip (MainForm-Def.cs).
+// a BOM is tried in, as listed in the 判別対象言語 tooltip (ToolHintsAndShortcutKeys.cs).
 namespace Hnx8.ReadJEnc {
 	public class ReadJEnc {
 		public static readonly ReadJEnc JP = new ReadJEnc(CharCode.SJIS, CharCode.EUC, CharCode.EUCH, CharCode.ANSI);
