@@ -127,9 +127,9 @@ namespace TresGrep.src.main {
 						if (values[i].Keyword.Length > 25 && text.Length == 25) text += "...";
 						// "&" is doubled only in the menu text so it is not read as a mnemonic
 						// marker. The tooltip keeps the undoubled text.
-						var text2 = text.Replace("&", "&&");
-						if (accessKeys != null && i < accessKeys.Length) text2 = "&" + accessKeys[i] + ") " + text2; 
-						var item = new ToolStripMenuItemEx(text2, (sender, e) => {
+						var menuText = text.Replace("&", "&&");
+						if (accessKeys != null && i < accessKeys.Length) menuText = "&" + accessKeys[i] + ") " + menuText; 
+						var item = new ToolStripMenuItemEx(menuText, (sender, e) => {
 							var cond = (sender as ToolStripMenuItem).Tag as KeywordCond;
 							var includeOption = 0 == ((InputModeEnum)P.Settings.Default.InputMode & InputModeEnum.プルダウン履歴でワイルドカード等も復元);
 							this.UcCond.LoadCond(cond, includeOption);

@@ -282,16 +282,16 @@ namespace TresGrep.src.main
                         dropDown.Items.Clear();
                         if (MainForm.TabControl.SelectedTab == MainForm.TabFile && MainForm.GrepFile.AllowSort)
                         {
-                            foreach (ToolStripItem obj in MainForm.GrepFile.Sort())
+                            foreach (ToolStripItem item in MainForm.GrepFile.Sort())
                             {
-                                dropDown.Items.Add(obj);
+                                dropDown.Items.Add(item);
                             }
                         }
                         else if (MainForm.TabControl.SelectedTab == MainForm.TabMatch && MainForm.GrepMatch.AllowSort)
                         {
-                            foreach (ToolStripItem obj in MainForm.GrepMatch.Sort())
+                            foreach (ToolStripItem item in MainForm.GrepMatch.Sort())
                             {
-                                dropDown.Items.Add(obj);
+                                dropDown.Items.Add(item);
                             }
                         }
                         else
@@ -309,16 +309,16 @@ namespace TresGrep.src.main
                         dropDown.Items.Clear();
                         if (MainForm.TabControl.SelectedTab == MainForm.TabFile)
                         {
-                            foreach (ToolStripItem obj in MainForm.GrepFile.ModifyColumn())
+                            foreach (ToolStripItem item in MainForm.GrepFile.ModifyColumn())
                             {
-                                dropDown.Items.Add(obj);
+                                dropDown.Items.Add(item);
                             }
                         }
                         else if (MainForm.TabControl.SelectedTab == MainForm.TabMatch)
                         {
-                            foreach (ToolStripItem obj in MainForm.GrepMatch.ModifyColumn())
+                            foreach (ToolStripItem item in MainForm.GrepMatch.ModifyColumn())
                             {
-                                dropDown.Items.Add(obj);
+                                dropDown.Items.Add(item);
                             }
                         }
                         dropDown.Items.Add(new ToolStripSeparator());
@@ -509,11 +509,11 @@ namespace TresGrep.src.main
                 /// </summary>
                 private void Open(object sender, EventArgs e)
                 {
-                    ToolStripMenuItem InfoToolStripMenuItem = sender as ToolStripMenuItem;
+                    ToolStripMenuItem menuItem = sender as ToolStripMenuItem;
                     // Viewer sub-items carry their ExtViewer in Tag, and that viewer opens the
                     // whole selection. The plain menu item has no such Tag, so each file's viewer
                     // is looked up from its character code.
-                    var viewer = InfoToolStripMenuItem != null ? InfoToolStripMenuItem.Tag as ExtViewer : null;
+                    var viewer = menuItem != null ? menuItem.Tag as ExtViewer : null;
                     if (MainForm.TabControl.SelectedTab == MainForm.TabFile)
                     {
                         var files = MainForm.GrepFile.SelectedItems;

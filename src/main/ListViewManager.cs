@@ -361,8 +361,8 @@ namespace TresGrep.src.main
 
 			// Default is a baseline copy of the line; cells whose text differs from it are drawn
 			// bold.
-			var t2 = Items[e.ItemIndex].Default;
-			if (t2 != null)
+			var baseline = Items[e.ItemIndex].Default;
+			if (baseline != null)
 			{
 				if (f == null)
 					f = ListView.Font;
@@ -375,7 +375,7 @@ namespace TresGrep.src.main
 					e.Item.SubItems[col].Font = f;
 					try
 					{
-						if (columns[col] != Columns[col].DisplayText(t2))
+						if (columns[col] != Columns[col].DisplayText(baseline))
 							e.Item.SubItems[col].Font = new Font(f, FontStyle.Bold);
 					}
 					catch (Exception) { }
@@ -408,11 +408,11 @@ namespace TresGrep.src.main
 				// OldDisplayIndex が動かされた header
 				var item = headers[e.OldDisplayIndex];
 				var arrow = e.OldDisplayIndex < e.NewDisplayIndex ? +1 : -1;
-				var c1 = e.OldDisplayIndex;
-				while (c1 != e.NewDisplayIndex)
+				var position = e.OldDisplayIndex;
+				while (position != e.NewDisplayIndex)
 				{
-					headers[c1] = headers[c1 + arrow];
-					c1 += arrow;
+					headers[position] = headers[position + arrow];
+					position += arrow;
 				}
 				headers[e.NewDisplayIndex] = item;
 			}
@@ -565,7 +565,7 @@ namespace TresGrep.src.main
 				else
 				{
 					ListView.SuspendLayout();
-					int listIndex2 = 0;
+					int insertIndex = 0;
 					int prevDisplayIndex = 0;
 					// Inserts after the mode-order predecessors that are already shown, and places
 					// it on screen just after the last of them.
@@ -573,16 +573,16 @@ namespace TresGrep.src.main
 					{
 						if (clicked == item)
 							break;
-						var listIndex3 = Columns.IndexOf(item);
-						if (0 <= listIndex3)
+						var precedingIndex = Columns.IndexOf(item);
+						if (0 <= precedingIndex)
 						{
-							listIndex2++;
-							prevDisplayIndex = ListView.Columns[listIndex3].DisplayIndex + 1;
+							insertIndex++;
+							prevDisplayIndex = ListView.Columns[precedingIndex].DisplayIndex + 1;
 						}
 					}
-					Columns.Insert(listIndex2, clicked);
+					Columns.Insert(insertIndex, clicked);
 					var header = clicked.ColumnHeader(null, SortOrder.None);
-					ListView.Columns.Insert(listIndex2, header);
+					ListView.Columns.Insert(insertIndex, header);
 					header.DisplayIndex = prevDisplayIndex;
 					ListView.RefreshScrollBar();
 					ListView.ResumeLayout(true);
