@@ -137,7 +137,6 @@ namespace TresGrep.src.main
                     {
                         // Builds one section per screen, numbered to match the headings below.
                         StringBuilder desc = new StringBuilder();
-                        var toolHintManager = MainForm.ToolHint;
 
                         // 「1. メイン画面」
                         desc.Append(createScreenDescription("１．メイン画面",

@@ -375,15 +375,11 @@ namespace TresGrep.src.main
                     // GrepFile, GrepMatch for T = GrepMatch. The ?? picks whichever list matches
                     // the type argument.
                     var manager = (MainForm.GrepFile as ListViewManager<T>) ?? (MainForm.GrepMatch as ListViewManager<T>);
-                    ToolStripMenuItemEx openItem = this.外部ビューアで開く;
-                    ToolStripMenuItemEx sendItem = this.送る;
-                    ToolStripMenuItemEx convertItem = this.コード変換;
-                    ToolStripMenuItemEx recycleItem = this.ごみ箱;
                     コピー.Enabled = 選択ファイルをさらにGrep.Enabled
-                        = recycleItem.Enabled
-                        = convertItem.Enabled
-                        = sendItem.Enabled
-                        = openItem.Enabled
+                        = ごみ箱.Enabled
+                        = コード変換.Enabled
+                        = 送る.Enabled
+                        = 外部ビューアで開く.Enabled
                         = (0 < manager.SelectedItems.Count);
                     すべて選択.Enabled = (0 < manager.Items.Count);
                     前の検出ファイル.Enabled = (Find(manager, true) >= 0);

@@ -262,8 +262,7 @@ namespace TresGrep.src.main
             {
                 // Counts as multi-line input once the condition area is taller than four keyword
                 // rows; with a 20-pixel combo box, that is above 80.
-                bool Checked = this.Splitter.SplitPosition > this.UcCond.Keyword.ComboBox.PreferredHeight * 4;
-                this.InputModeMenuItems.複数行入力.Checked = Checked;
+                this.InputModeMenuItems.複数行入力.Checked = this.Splitter.SplitPosition > this.UcCond.Keyword.ComboBox.PreferredHeight * 4;
             }
         }
 
