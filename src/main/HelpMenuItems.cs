@@ -263,7 +263,7 @@ namespace TresGrep.src.main
 
                     // The submenu uses the main form's shared drop-down, so the items are swapped
                     // in on every opening.
-                    this.ツールヒント表示設定.DropDown = (ContextMenuStripEx)MainForm.DropDown;
+                    this.ツールヒント表示設定.DropDown = MainForm.DropDown;
                     this.ToolTip = new ToolTipMenu();
                     this.ツールヒント表示設定.DropDownOpening += (sender, e) =>
                     {
