@@ -341,7 +341,7 @@ namespace TresGrep.src.main
         /// <summary>
         /// 外部ビューアで開く
         /// </summary>
-        private void OpenOuterViewerHandler(object sender, EventArgs e)
+        private void FilesDoubleClick(object sender, EventArgs e)
         {
             // Assumes one file is selected; SelectedItem is dereferenced without a null check.
             var file = this.GrepFile.SelectedItem;
@@ -358,7 +358,7 @@ namespace TresGrep.src.main
         /// <summary>
         /// 外部ビューアで開く
         /// </summary>
-        private void OpenOuterViewerHandler2(object sender, EventArgs e)
+        private void MatchesDoubleClick(object sender, EventArgs e)
         {
             var match = this.GrepMatch.SelectedItem;
             var viewer = ExtViewer.Get(match.File.CharCode, this.UcCond.CondHistories.ExtViewer);
