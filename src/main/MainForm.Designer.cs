@@ -232,12 +232,12 @@ namespace TresGrep.src.main
             this.PerformLayout();
         }
 
-        private void ListMenuFormClosing(object sender, CancelEventArgs e)
+        private void ListMenuOpening(object sender, CancelEventArgs e)
         {
             ListMenuItems.外部ビューアで開く.Image = this.UcPreview.Open.Image;
         }
 
-        private void PreviewMenuFormClosing(object sender, CancelEventArgs e)
+        private void PreviewMenuOpening(object sender, CancelEventArgs e)
         {
             PreviewMenuItems.外部ビューアで開く.Image = this.UcPreview.Open.Image;
         }
