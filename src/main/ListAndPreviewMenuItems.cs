@@ -188,16 +188,14 @@ namespace TresGrep.src.main
                     選択行を置換.Click += delegate
                     {
                         List<GrepMatch> matchs = Matches(true);
-                        // Despite the name, this holds matches whose file is text, not files. The
-                        // checks below compare its count against all selected matches.
-                        var textFiles = matchs.Where(m => m.File.CharCode is Hnx8.ReadJEnc.CharCode.Text).ToArray();
-                        if (textFiles.Count() == 0)
+                        var textMatches = matchs.Where(m => m.File.CharCode is Hnx8.ReadJEnc.CharCode.Text).ToArray();
+                        if (textMatches.Count() == 0)
                         {
-                            MessageBox.Show((matchs.Count == textFiles.Count() ? "マッチ箇所が選択されていません。" : "テキストファイル以外は置換できません。"),
+                            MessageBox.Show((matchs.Count == textMatches.Count() ? "マッチ箇所が選択されていません。" : "テキストファイル以外は置換できません。"),
                                             "一括置換 - " + Program.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                             return;
                         }
-                        if (matchs.Count != textFiles.Count() && MessageBox.Show("バイナリファイル（非テキストファイル）は置換できません。" + Environment.NewLine + "テキストファイルのみを対象として一括置換画面を起動します。" + Environment.NewLine + "よろしいですか？", "一括置換 - " + Program.ProductName, MessageBoxButtons.OKCancel, MessageBoxIcon.Asterisk) == DialogResult.Cancel)
+                        if (matchs.Count != textMatches.Count() && MessageBox.Show("バイナリファイル（非テキストファイル）は置換できません。" + Environment.NewLine + "テキストファイルのみを対象として一括置換画面を起動します。" + Environment.NewLine + "よろしいですか？", "一括置換 - " + Program.ProductName, MessageBoxButtons.OKCancel, MessageBoxIcon.Asterisk) == DialogResult.Cancel)
                         {
                             return;
                         }
@@ -206,7 +204,7 @@ namespace TresGrep.src.main
                         // open.
                         MainForm.UcPreview.UpdateDesign();
 
-                        ReplForm form = new ReplForm(MainForm, MainForm.UcCond.CondHistories, MainForm.GrepResult, textFiles);
+                        ReplForm form = new ReplForm(MainForm, MainForm.UcCond.CondHistories, MainForm.GrepResult, textMatches);
                         form.Show(MainForm);
                     };
                     選択ファイルをさらにGrep.Click += delegate
